@@ -1,0 +1,38 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace MS.SENT.Gateway.MVVM.Converters
+{
+    public class EnumComparerConvertor : IValueConverter
+    {
+        public int EnmuValue { get; set; }
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Value must box an int. A boxed enum cannot be unboxed to int, so enum sources need
+            // converting first.
+            return (int)value == EnmuValue;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+    public class EqualsConverter : IValueConverter
+    {
+        public object Value { get; set; }
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Reference equality on objects. Two boxed values that are equal but separate compare
+            // false, so this only works for the same instance or an interned string.
+            return value == Value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using MS.SENT.Gateway.Annotations;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Timers;
+using System.Windows;
+
+namespace MS.SENT.Models
+{
+	public class OptionallyObservableCollection<T> : List<T>, INotifyCollectionChanged, INotifyPropertyChanged, IEnumerable<T>
+	{
+		private Timer _timer;
+
+		public event NotifyCollectionChangedEventHandler CollectionChanged = delegate { };
+		private bool _blockUpdateEvents;
+
+		public bool BlockUpdateEvents
+		{
+			get { return _blockUpdateEvents; }
+			set { _blockUpdateEvents = value; }
+		}
+
+		private List<T> _tempStorage = new List<T>();
+
+		public OptionallyObservableCollection()
+			: base(10000)
+		{
+			_blockUpdateEvents = false;
+
+			_timer = new Timer(250);
+			_timer.Elapsed += new ElapsedEventHandler(_timer_Elapsed);
+			_timer.Start();
+		}
+
+		private void _timer_Elapsed(object sender, ElapsedEventArgs e)
+		{
+			Application.Current?.Dispatcher?.Invoke(UpdateList);
+		}
+
+		private void UpdateList()
+		{
+			CollectionChanged.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, _tempStorage));
+			_tempStorage.Clear();
+			OnPropertyChanged(nameof(Count));
+		}
+
+		public new void AddRange(IEnumerable<T> items)
+		{
+			base.AddRange(items);
+			_tempStorage.AddRange(items);
+		}
+
+		public new void Add(T item)
+		{
+			base.Add(item);
+			_tempStorage.Add(item);
+		}
+
+		public new void Clear()
+		{
+			Application.Current?.Dispatcher?.Invoke(ClearList);
+		}
+
+		private void ClearList()
+		{
+			base.Clear();
+			_tempStorage.Clear();
+			CollectionChanged.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+			OnPropertyChanged(nameof(Count));
+		}
+
+
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		[NotifyPropertyChangedInvocator]
+		protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+		{
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+		}
+
+		IEnumerator<T> IEnumerable<T>.GetEnumerator()
+		{
+			for (int i = 0; i < Count; i++)
+				yield return this[i];
+		}
+
+		IEnumerator IEnumerable.GetEnumerator() => ((IEnumerable<T>)this).GetEnumerator();
+	}
+}

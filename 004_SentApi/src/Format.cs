@@ -1,0 +1,11 @@
+namespace SentApi
+{
+   public enum Format
+    {
+        /// <summary>
+        /// How values are shown.
+        /// </summary>
+        Dec,
+        Hex
+    }
+}
