@@ -191,7 +191,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             }
             else
             {
-                throw new KvaserException(string.Format("Channel index value: {0} is invalid.", id), null);
+                throw new KvaserException(string.Format("Channel index value: {0} is invalid.", id), (Exception)null);
             }
         }
 
@@ -374,7 +374,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 catch (ThreadStateException)
                 {
                     //Last thread work hasn't finish exception.
-                    throw new KvaserException("Can't connect device.", null);
+                    throw new KvaserException("Can't connect device.", (Exception)null);
                 }
                 // The counter is reset before the wait, so it starts at zero for each connection.
                 ReadErrorCounter = 0;
@@ -484,7 +484,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             if (status < 0)
             {
                 Canlib.canGetErrorText(status, out var error);
-                throw new KvaserException("TransmitFrame error: " + error + ".", null);
+                throw new KvaserException("TransmitFrame error: " + error + ".", (Exception)null);
             }
 
             // With ignoreWriteSync the call returns right after queuing and does not wait for the

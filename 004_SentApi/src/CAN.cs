@@ -110,6 +110,9 @@ namespace SentApi
                 // Timers are cleared before closing so no reply timeout fires for a port that is
                 // gone.
                 ClearTimers();
+                // The receive thread is stopped first, so no frame arrives after the port is gone.
+                if (port.IsConnected)
+                    port.Disconnect();
                 if (port.IsOpen)
                 {
 
@@ -153,7 +156,7 @@ namespace SentApi
             List<byte> datas = new List<byte>(data);
             datas.Insert(0, id);
 
-            CanFrame frame = new CanFrame((int)Tx_ID, datas.ToArray());
+            CanFrame frame = new CanFrame((int)Tx_ID, datas.ToArray(), 0, 0);
             frame.IsExtended = this.ExtID;
 
             AddTimer(id);

@@ -318,7 +318,7 @@ namespace SentApi
 
             // Direction's numeric value is ORed in raw. Its bit position is not masked here.
             flags0 |= (byte)direction;
-            flags0 = (byte)(flags0 | (byte)(crcMode << 3)); //Set bit 3-4
+            flags0 = (byte)(flags0 | ((byte)crcMode << 3)); //Set bit 3-4
 
             flags0 = (byte)(flags0 | (byte)(nibbleCount << 5));
 

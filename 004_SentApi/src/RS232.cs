@@ -117,12 +117,12 @@ namespace SentApi
                 {
                     var incoming = receivedData.Take(cts.Token);
                     // Partial data is dropped when more than 500 ms have passed since the last
-                    // reset, so a stale fragment cannot join a new frame.
+                    // chunk, so a stale fragment cannot join a new frame.
                     if (sw.ElapsedMilliseconds > 500)
                     {
                         buffer = new byte[0];
-                        sw.Restart();
                     }
+                    sw.Restart();
                     buffer = buffer.Concat(incoming).ToArray();
                     // Four bytes is the least needed to read a frame's length.
                     while (buffer.Length >= 4)
