@@ -12,11 +12,6 @@ using MS.SENT.Gateway.Models;
 
 using SentApi;
 using System.Windows.Data;
-using DevExpress.Mvvm.UI.Interactivity;
-using DevExpress.Mvvm.Native;
-using DevExpress.Mvvm.UI.Interactivity.Internal;
-using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Editors;
 #endregion
 
 

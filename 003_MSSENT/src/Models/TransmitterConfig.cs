@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MS.SENT.Gateway.Models;
-using MS.SENT.Gateway.Views.TransmitFrame;
+using static MS.SENT.Gateway.Views.TransmitFrame;
 using SentApi;
 
 namespace MS.SENT.Models
@@ -23,7 +23,7 @@ namespace MS.SENT.Models
 
 			foreach (var frame in Frames)
 			{
-				if(Enviroment.Current.Format == SentApi.Format.Hexadecimal)
+				if(Enviroment.Current.Format == SentApi.Format.Hex)
                     frame.TransformValues(input => int.Parse(input).ToString("X"));
 				else
 					frame.TransformValues(input => int.Parse(input, System.Globalization.NumberStyles.HexNumber).ToString());

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using MS.SENT.Gateway.Views.SignalConfiguration;
 
 namespace MS.SENT.Views
 {

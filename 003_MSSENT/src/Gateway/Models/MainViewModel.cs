@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using MS.SENT.Gateway.ContextMenu;
 using MS.SENT.Gateway.MVVM;
 using MS.SENT.Models;
 using NLog;
@@ -563,14 +562,14 @@ namespace MS.SENT.Gateway.Models
 
                 if (channel.IsTX && (int)ach2.ChannelID == channel.ChannelID)
                 {
-                    ach2.ChannelID = BoundChannel.None;
+                    ach2.ChannelID = BoundChannel.Disabled;
                     ach2.WriteConfiguration(Port);
                     configChanged = true;
                 }
 
                 if (channel.IsTX && (int)ach1.ChannelID == channel.ChannelID)
                 {
-                    ach1.ChannelID = BoundChannel.None;
+                    ach1.ChannelID = BoundChannel.Disabled;
                     ach1.WriteConfiguration(Port);
                     configChanged = true;
                 }
@@ -591,7 +590,7 @@ namespace MS.SENT.Gateway.Models
             {
                 var ach = sender as AnalogueChannel;
 
-                if (ach.ChannelID == BoundChannel.None)
+                if (ach.ChannelID == BoundChannel.Disabled)
                 {
                     // None - No Warning
                     ach.ShowBindingWarning = false;
@@ -610,13 +609,13 @@ namespace MS.SENT.Gateway.Models
         {
             rxSentChannels.Clear();
 
-            rxSentChannels.Add(BoundChannel.None);
+            rxSentChannels.Add(BoundChannel.Disabled);
 
             if (!Channel1.IsTX)
-                rxSentChannels.Add(BoundChannel.Dch1);
+                rxSentChannels.Add(BoundChannel.Channel1);
 
             if (!Channel2.IsTX)
-                rxSentChannels.Add(BoundChannel.Dch2);
+                rxSentChannels.Add(BoundChannel.Channel2);
         }
 
         public void ConnectionTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -1053,13 +1052,13 @@ namespace MS.SENT.Gateway.Models
                 case ((byte)MessageIDs.eMI_ACK_START_CH2_FRAMES):
                     if (IsSuccessResponse(e.Data))
                     {
-                        Channel1.Started = false;
-                        ConsoleWrite("Channel 1 stopped.");
+                        Channel2.Started = true;
+                        ConsoleWrite("Channel 2 started.");
                     }
                     else
                     {
-                        Channel1.Started = true;
-                        ConsoleWrite("Channel 1 not stopped.");
+                        Channel2.Started = false;
+                        ConsoleWrite("Channel 2 not started.");
                     }
                     break;
 

@@ -90,7 +90,7 @@ namespace MS.SENT.Gateway.Models
         /// </summary>
         public bool IsValid(Channel channel)
         {
-            if (EnhancedConfig && channel.SlowChannelMode == SlowChannelMode.ShortPWM)
+            if (EnhancedConfig && channel.SlowChannelMode == SlowChannelMode.EnhancedSerial)
             {
                 if (MessageID > 15 || Data > 65535)
                     return false;

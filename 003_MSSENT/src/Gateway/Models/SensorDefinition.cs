@@ -21,7 +21,7 @@ namespace MS.SENT.Gateway.Models
         public SensorMessage ConvertToSensorMessage(SentApi.Message message)
         {
             // Any frame type other than Fast counts as slow-channel.
-            bool isSlow = (message.Frame != SentApi.MessageType.Fast);
+            bool isSlow = (message.Frame != SentApi.SlowChannelMode.FastOnly);
 
             if (isSlow != SlowChannel || (isSlow && (message.ID.Value != SlowId)))
                 return null;

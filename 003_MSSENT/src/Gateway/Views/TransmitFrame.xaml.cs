@@ -1,7 +1,6 @@
 using DevExpress.Mvvm.Native;
 using MS.SENT.Gateway.Models;
 using MS.SENT.Gateway.MVVM.Converters;
-using MS.SENT.Gateway.ViewModel;
 using MS.SENT.Models;
 using SentApi;
 using System;
@@ -111,7 +110,7 @@ namespace MS.SENT.Gateway.Views
             {
                 // A null value counts as 0, so it passes the bounds check.
                 if (input == null) return 0;
-                else if (Models.Enviroment.Current.Format == Format.HEX) return Int32.Parse(input, System.Globalization.NumberStyles.HexNumber);
+                else if (Models.Enviroment.Current.Format == Format.Hex) return Int32.Parse(input, System.Globalization.NumberStyles.HexNumber);
                 else return Int32.Parse(input);
             }
 
@@ -184,12 +183,12 @@ namespace MS.SENT.Gateway.Views
         {
             switch (format)
             {
-                case Format.HEX:
+                case Format.Hex:
                     // The values are converted from decimal text to hex text, for example "12"
                     // becomes "C". This assumes the values were decimal before the switch.
                     Frames.ForEach(x => x.TransformValues((input) => Int32.Parse(input).ToString("X")));
                     break;
-                case Format.DEC:
+                case Format.Dec:
                     // The values are converted from hex text to decimal text, for example "C"
                     // becomes "12".
                     Frames.ForEach(x => x.TransformValues((input) => Int32.Parse(input, System.Globalization.NumberStyles.HexNumber).ToString()));
@@ -269,9 +268,9 @@ namespace MS.SENT.Gateway.Views
         public byte ParseInputString(string input)
         {
             // The text is parsed in the current display format. Any other format yields 0.
-            if (Enviroment.Current.Format == Format.HEX) 
+            if (Enviroment.Current.Format == Format.Hex) 
                 return Byte.Parse(input, System.Globalization.NumberStyles.HexNumber);
-            else if (Enviroment.Current.Format == Format.DEC) 
+            else if (Enviroment.Current.Format == Format.Dec) 
                 return Byte.Parse(input);
 
             else return 0;

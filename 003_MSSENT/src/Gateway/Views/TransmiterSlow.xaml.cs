@@ -111,7 +111,7 @@ namespace MS.SENT.Gateway.Views
 
       switch (control.ChannelMode)
       {
-        case SentApi.SlowChannelMode.Short:
+        case SentApi.SlowChannelMode.ShortSerial:
           control.enhanced_CheckBox.IsEnabled = false;
           control.enhanced_CheckBox.IsChecked = false;
 
@@ -123,7 +123,7 @@ namespace MS.SENT.Gateway.Views
 
           control.desc_TextBox.Text = @"4 bits [0 to 15]";
           break;
-        case SentApi.SlowChannelMode.Normal:
+        case SentApi.SlowChannelMode.EnhancedSerial:
           control.enhanced_CheckBox.IsEnabled = true;
 
           control.data2_TextBox.IsEnabled = true;

@@ -20,9 +20,9 @@ namespace MS.SENT.MVVM.Converters
 			if (input == 0xFF)
 				return "FF";
 
-			if (Enviroment.Current.Format == Format.Hexadecimal)
+			if (Enviroment.Current.Format == Format.Hex)
 				return input.ToString("X");
-			else if (Enviroment.Current.Format == Format.Decimal)
+			else if (Enviroment.Current.Format == Format.Dec)
 				return input.ToString();
 			else
 				return null;
@@ -33,9 +33,9 @@ namespace MS.SENT.MVVM.Converters
 			string input = value.ToString();
             try
             {
-                if (Enviroment.Current.Format == Format.Hexadecimal)
+                if (Enviroment.Current.Format == Format.Hex)
                     return byte.Parse(input, NumberStyles.HexNumber);
-                if (Enviroment.Current.Format == Format.Decimal)
+                if (Enviroment.Current.Format == Format.Dec)
                     return byte.Parse(input);
             }
             catch
@@ -48,12 +48,12 @@ namespace MS.SENT.MVVM.Converters
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
 			string inputString = value.ToString();
-            if (Enviroment.Current.Format == Format.Hexadecimal)
+            if (Enviroment.Current.Format == Format.Hex)
             {
                 byte dontCare;
                 return (byte.TryParse(inputString, NumberStyles.HexNumber, null, out dontCare) ? ValidationResult.ValidResult : new ValidationResult(false, "Enter VALUE in hexadecimal format! ( 0-9 and A-F )"));
             }
-            else if (Enviroment.Current.Format == Format.Decimal)
+            else if (Enviroment.Current.Format == Format.Dec)
             {
                 byte dontCare;
                 return (byte.TryParse(inputString, out dontCare) ? ValidationResult.ValidResult : new ValidationResult(false, "Enter VALUE in decimal format! ( 0-9 )"));

@@ -1,5 +1,5 @@
 using MS.SENT.Gateway.Models;
-using MS.SENT.Gateway.Views.TransmitFrame;
+using static MS.SENT.Gateway.Views.TransmitFrame;
 using SentApi;
 using System.Globalization;
 using System.Windows.Controls;
@@ -36,7 +36,7 @@ namespace MS.SENT.MVVM.Validation
 
 		public int Transform(string input)
 		{
-			if (Enviroment.Current.Format == Format.Hexadecimal)
+			if (Enviroment.Current.Format == Format.Hex)
 				return int.Parse(input, NumberStyles.HexNumber);
 			else
 				return int.Parse(input);

@@ -17,7 +17,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
 
             switch (Models.Enviroment.Current.Format)
             {
-                case Format.Decimal:
+                case Format.Dec:
                     return string.Join(",", data);
                 case Format.Hex:
                     // Bytes are not padded, so {10, 255} shows as "A,FF". In decimal it shows as

@@ -11,7 +11,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
         {
             // Enables the controls for every slow-channel mode except FixedZero. The cast requires
             // a boxed SlowChannelMode.
-            if ((SlowChannelMode)value == SlowChannelMode.FixedZero)
+            if ((SlowChannelMode)value == SlowChannelMode.FastOnly)
                 return false;
             else
                 return true;

@@ -18,7 +18,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
 
             switch (Models.Enviroment.Current.Format)
             {
-                case Format.Decimal:
+                case Format.Dec:
                     return value.ToString();
                 case Format.Hex:
                     if (value is byte v1)
@@ -52,7 +52,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
                 {
                     switch (Models.Enviroment.Current.Format)
                     {
-                        case Format.Decimal:
+                        case Format.Dec:
                             if (byte.TryParse(value.ToString(), out byte vv))
                             {
                                 return vv;
@@ -82,7 +82,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
                     // Every target other than byte is parsed as ushort.
                     switch (Models.Enviroment.Current.Format)
                     {
-                        case Format.Decimal:
+                        case Format.Dec:
                             if (ushort.TryParse(value.ToString(), out ushort v))
                             {
                                 return v;

@@ -22,7 +22,7 @@ namespace MS.SENT.Gateway.MVVM.Validation
 
             switch (Format)
             {
-                case SentApi.Format.Decimal:
+                case SentApi.Format.Dec:
                     if (byte.TryParse((string)value, out var d))
                     {
                         if (d >= Min && d <= Max)

@@ -52,7 +52,7 @@ namespace MS.SENT.Gateway.MVVM.Validation
                 ushort v;
                 switch (Models.Enviroment.Current.Format)
                 {
-                    case Format.Decimal:
+                    case Format.Dec:
                         {
                             if (ushort.TryParse(value.ToString(), out v))
                             {
