@@ -149,6 +149,24 @@ namespace SentGateway.Tests
         }
 
         [Fact]
+        public void ProgramMessageIdsAreTheIdsTheLibrarySends()
+        {
+            var port = new RecordingPort();
+            new Channel(1).ReadConfiguration(port);
+            new Channel(2).WriteConfiguration(port);
+            new Channel(2).StartChannel(port);
+            new Channel(2).StopChannel(port);
+            new AnalogueChannel(1).ReadConfiguration(port);
+            new AnalogueChannel(2).WriteConfiguration(port);
+            var expected = new[]
+            {
+                MessageIDs.eMI_ACK_GET_ACH1_CFG, MessageIDs.eMI_SET_ACH2_CFG, MessageIDs.eMI_ACK_START_CH2_FRAMES, MessageIDs.eMI_ACK_STOP_CH2_FRAMES,
+                MessageIDs.eMI_ACK_GET_ACH1_LIMITS, MessageIDs.eMI_ACK_GET_ACH1_CONFIG, MessageIDs.eMI_ACK_SET_ACH2_CONFIG, MessageIDs.eMI_ACK_SET_ACH2_OTP_LIMITS,
+            };
+            Assert.Equal(expected, port.Sent.ConvertAll(s => (MessageIDs)s.Id));
+        }
+
+        [Fact]
         public void ParseUtilsReadDeviceReplies()
         {
             Assert.Equal((1, 2, 0x0103), ParseUtils.ParseHwInfo(new byte[] { 1, 0, 2, 0, 3, 1 }));
