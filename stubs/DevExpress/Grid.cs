@@ -1,6 +1,10 @@
 // Stand-in for DevExpress's WPF grid (not served by any package registry): a WPF DataGrid with the
 // members the Gateway program uses. The real DevExpress assemblies replace it.
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -10,15 +14,27 @@ using System.Windows.Data;
 namespace DevExpress.Xpf.Grid
 {
     /// <summary>
-    /// A grid of rows: WPF's DataGrid, with its view and data controller.
+    /// A grid of rows: WPF's DataGrid, with its view and data controller. Like the real grid it
+    /// takes collections that report several added items in one change, which WPF's own
+    /// collection views refuse: it shows a copy of its ItemsSource that follows the changes.
     /// </summary>
     public class GridControl : DataGrid
     {
+        public new static readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register(nameof(ItemsSource), typeof(IEnumerable), typeof(GridControl), new PropertyMetadata(null, OnItemsSourceChanged));
+
         private TableView view;
+        private IList rows;
 
         public GridControl()
         {
             DataController = new Data.DataController(this);
+        }
+
+        public new IEnumerable ItemsSource
+        {
+            get { return (IEnumerable)GetValue(ItemsSourceProperty); }
+            set { SetValue(ItemsSourceProperty, value); }
         }
 
         /// <summary>
@@ -39,6 +55,44 @@ namespace DevExpress.Xpf.Grid
         /// Gets the row that has the focus, or null
         /// </summary>
         public object GetFocusedRow() => CurrentItem ?? SelectedItem;
+
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var grid = (GridControl)d;
+            if (e.OldValue is INotifyCollectionChanged oldSource)
+                oldSource.CollectionChanged -= grid.SourceCollectionChanged;
+            if (e.NewValue is INotifyCollectionChanged newSource)
+                newSource.CollectionChanged += grid.SourceCollectionChanged;
+
+            // The copy has the source's item type, so the columns are known before the first row.
+            var itemType = e.NewValue?.GetType().GetInterfaces()
+                .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+                ?.GetGenericArguments()[0] ?? typeof(object);
+            grid.rows = e.NewValue == null ? null : (IList)Activator.CreateInstance(typeof(ObservableCollection<>).MakeGenericType(itemType));
+            grid.Reload();
+            grid.SetValue(ItemsControl.ItemsSourceProperty, grid.rows);
+        }
+
+        private void SourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Add && (e.NewStartingIndex < 0 || e.NewStartingIndex == rows.Count))
+            {
+                foreach (var item in e.NewItems)
+                    rows.Add(item);
+            }
+            else
+            {
+                Reload();
+            }
+        }
+
+        private void Reload()
+        {
+            rows?.Clear();
+            if (rows != null)
+                foreach (var item in ItemsSource)
+                    rows.Add(item);
+        }
     }
 
     /// <summary>

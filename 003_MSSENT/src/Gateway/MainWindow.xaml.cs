@@ -26,6 +26,7 @@ namespace MS.SENT.Gateway
         {
             try
             {
+                DataContext = new MainViewModel();
                 InitializeComponent();
                 // No glass frame, and a 10 px border for resizing the window.
                 var chrome = WindowChrome.GetWindowChrome(this);

@@ -761,6 +761,8 @@ namespace MS.SENT.Gateway.Models
                     c.Send((byte)MessageIDs.eMI_GET_CAN_ID);
                     c.Send((byte)MessageIDs.eMI_GET_CAN_ID_ALT);
                 }
+                // Drops the link when the channel settings have not come back within a second.
+                connectionTimer.Start();
 
                 slowMessages.Clear();
                 messages.Clear();
