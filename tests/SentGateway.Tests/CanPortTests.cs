@@ -53,6 +53,9 @@ namespace SentGateway.Tests
 
             connector.Disconnect();
             Assert.False(connector.IsConnected);
+            while (replies.TryTake(out _)) { }
+            Assert.Equal(TorvoTo.InterfaceDrivers.Common.InterfaceResult.Error, box.Interface.TransmitFrame(VirtualBox.Frame((int)CAN.DEFAULT_RX_ID, 0x5D, 0)));
+            Assert.False(replies.TryTake(out _, 200));
         }
 
         [Fact]

@@ -23,9 +23,11 @@ namespace SentGateway.Tests
         public Rs232PortTests()
         {
             socat = Process.Start(new ProcessStartInfo("socat",
-                $"pty,raw,echo=0,link={dir}/host pty,raw,echo=0,link={dir}/box") { RedirectStandardError = true });
-            for (int i = 0; i < 100 && !(File.Exists($"{dir}/host") && File.Exists($"{dir}/box")); i++)
-                Thread.Sleep(50);
+                $"-d -d pty,raw,echo=0,link={dir}/host pty,raw,echo=0,link={dir}/box") { RedirectStandardError = true });
+            // Both ends are set up (raw, no echo) once socat says it starts transferring.
+            var ready = socat.StandardError.ReadLineAsync();
+            while (ready.Wait(5000) && ready.Result != null && !ready.Result.Contains("starting data transfer loop"))
+                ready = socat.StandardError.ReadLineAsync();
             box = new SerialPort($"{dir}/box", 115200) { ReadTimeout = 2000 };
             box.Open();
         }
