@@ -68,7 +68,7 @@ namespace canlibCLSNET
 
         private class Channel
         {
-            public int Index, BitRate, DataBitRate;
+            public int BitRate;
             public bool Silent;
         }
 
@@ -112,7 +112,7 @@ namespace canlibCLSNET
                     count = 2;
                 channels = new Channel[count];
                 for (int i = 0; i < count; i++)
-                    channels[i] = new Channel { Index = i };
+                    channels[i] = new Channel();
             }
         }
 
@@ -236,11 +236,7 @@ namespace canlibCLSNET
                     return canStatus.canERR_INVHANDLE;
                 if (!h.Fd)
                     return canStatus.canERR_NOT_SUPPORTED;
-                int bitRate = DataBitRate(freq_brs);
-                if (bitRate <= 0)
-                    return canStatus.canERR_PARAM;
-                h.Channel.DataBitRate = bitRate;
-                return canStatus.canOK;
+                return DataBitRate(freq_brs) > 0 ? canStatus.canOK : canStatus.canERR_PARAM;
             }
         }
 
