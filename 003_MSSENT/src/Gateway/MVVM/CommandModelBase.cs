@@ -41,6 +41,9 @@ namespace MS.SENT.Gateway.MVVM
         /// </summary>
         class CommandModelTypeProvider : TypeDescriptionProvider
         {
+            // TypeDescriptor creates the provider named in the attribute through this constructor.
+            public CommandModelTypeProvider() : this(TypeDescriptor.GetProvider(typeof(Object))) { }
+
             public CommandModelTypeProvider(TypeDescriptionProvider parent) : base(parent) { }
 
             public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, Object instance)
