@@ -50,8 +50,8 @@ namespace MS.SENT.Gateway.Models
             else
             {
                 var tmpData = (Encoding != Encoding.Motorola) ? message.Data : message.Data.Reverse();
-                // Fast data holds one nibble per byte. Pairs are packed high-first, for example
-                // nibbles 3,A become byte 0x3A. An odd count pads the last high nibble with 0.
+                // Fast data holds one nibble per byte. Pairs are packed first nibble low, for example
+                // nibbles 3,A become byte 0xA3. An odd count pads the last high nibble with 0.
                 var dataLow = tmpData.Where((x, i) => i % 2 != 0);
                 if (tmpData.Count() % 2 != 0) dataLow = dataLow.Append((byte)0);
                 var dataHigh = tmpData.Where((x, i) => i % 2 == 0);
