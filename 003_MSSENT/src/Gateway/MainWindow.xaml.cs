@@ -58,6 +58,20 @@ namespace MS.SENT.Gateway
         {
         }
 
+        // The Configuration group's Common, Channel 1 and Channel 2 buttons.
+        private void ShowTab(object sender, RoutedEventArgs e)
+        {
+            tabs.SelectedItem = sender == commonButton ? settingsTab : sender == ch1Button ? channel1Tab : channel2Tab;
+        }
+
+        // The Settings tab lists the CAN rates and the RS232 rates apart, by their Display attribute's ResourceType.
+        private void CanBaudRates_Filter(object sender, FilterEventArgs e) => e.Accepted = IsRateOf(e.Item, typeof(CAN));
+
+        private void RsBaudRates_Filter(object sender, FilterEventArgs e) => e.Accepted = IsRateOf(e.Item, typeof(RS232));
+
+        private static bool IsRateOf(object item, Type port) =>
+            ((KeyValuePair<string, Enum>)item).Value.GetAttributeOfType<System.ComponentModel.DataAnnotations.DisplayAttribute>().ResourceType == port;
+
         private void CloseWindow(object sender, RoutedEventArgs e)
         {
             Close();

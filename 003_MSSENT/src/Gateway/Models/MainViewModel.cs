@@ -470,6 +470,10 @@ namespace MS.SENT.Gateway.Models
             channel1.PropertyChanged += Channel2_PropertyChanged;
             channel2.PropertyChanged += Channel2_PropertyChanged;
 
+            // The lists report their Count as frames come in; the window reads it as Count and CountSlow.
+            messages.PropertyChanged += (s, e) => InvokePropertyChanged(nameof(Count));
+            slowMessages.PropertyChanged += (s, e) => InvokePropertyChanged(nameof(CountSlow));
+
             rxSentChannels = new ObservableCollection<BoundChannel>();
             RebuildRxSentChannelCollection();
 

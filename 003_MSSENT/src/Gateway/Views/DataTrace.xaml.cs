@@ -28,6 +28,11 @@ namespace MS.SENT.Gateway.Views
             set { ScrollBehavior.SetAutoScrollToEnd(this, value); }
         }
 
+        /// <summary>
+        /// Gets the grid's rows as shown, for the save commands.
+        /// </summary>
+        public DevExpress.Data.DataController DataController => gridControl.DataController;
+
         public DataTrace()
         {
             InitializeComponent();
