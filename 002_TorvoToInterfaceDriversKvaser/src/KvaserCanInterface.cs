@@ -112,7 +112,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             }
         }
 
-        private KvaserSystemConfig _systemConfiguration = new KvaserSystemConfig();
+        private KvaserSystemConfig _systemConfiguration = new KvaserSystemConfig { UsbThrottle = UsbThrottleValue };
 
         /// <summary>
         /// An instance of KvaserSystemConfig class. Can hold additional configuration values that can't be found anywhere else.
@@ -321,6 +321,11 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         public InterfaceResult Connect()
         {
             Log.Info("Connecting KvaserCanInterface: " + ToString() + "...");
+            if (IsConnected)
+            {
+                Log.Error("Can't connect {0} because it's already connected.", this);
+                return InterfaceResult.CANINTERFACEALREADYCONNECTED;
+            }
             //Check that the channel was opened
             if (canHandle >= 0)
             {
@@ -332,11 +337,11 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                     return status.ResultTranslator();
                 }
 
-                // UsbThrottle is only checked for sign; the value sent is always the constant
-                // UsbThrottleValue, and a failure is logged without stopping the connect.
+                // A negative UsbThrottle leaves the device's own value; a failure is logged
+                // without stopping the connect.
                 if (SystemConfiguration?.UsbThrottle >= 0)
                 {
-                    status = Canlib.canIoCtl(canHandle, IoctlSetThrottleScaled, UsbThrottleValue);
+                    status = Canlib.canIoCtl(canHandle, IoctlSetThrottleScaled, SystemConfiguration.UsbThrottle);
 
                     if (status < 0)
                     {
@@ -379,9 +384,14 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 // The counter is reset before the wait, so it starts at zero for each connection.
                 ReadErrorCounter = 0;
                 // Waits until the receive thread has opened its handle and gone bus on, so no
-                // frame is read before Connect returns NOERROR.
+                // frame is read before Connect returns NOERROR; a failed setup clears IsConnected.
                 deviceReady.WaitOne();
                 deviceReady.Reset();
+                if (!IsConnected)
+                {
+                    Canlib.canBusOff(canHandle);
+                    return InterfaceResult.CANCHANNELERROR;
+                }
             }
             else
             {
@@ -515,6 +525,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
 
                 if (status < 0)
                 {
+                    Canlib.canClose(memUnmanagedHandle);
                     memUnmanagedHandle = -1;
                     throw new KvaserException("Bus set on failed.", status, this, null);
                 }
@@ -528,6 +539,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                     {
                         // If the TX echo configuration does not succeed, we need to call bus off
                         Canlib.canStatus ht = Canlib.canBusOff(memUnmanagedHandle);
+                        Canlib.canClose(memUnmanagedHandle);
                         memUnmanagedHandle = -1;
                         throw new KvaserException("Device TX echo configuration failed.", status, this, ht < 0 ? new KvaserException("Bus off failed on dummy channel.", status, this, null) : null);
                     }
@@ -538,7 +550,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 Canlib.canIoCtl(memUnmanagedHandle, IoctlSetTimerScale, 1);
 
                 // Connect blocks on deviceReady, so this Set must come after every setup step; if
-                // setup throws first, it is never signalled and Connect waits forever.
+                // setup throws first, StartListener's thread signals it with IsConnected cleared.
                 deviceReady.Set();
 
                 //Loop reading messages, events and counters.
@@ -589,12 +601,12 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
-                        // Any exception from a frame handler or from frame building cancels the
-                        // token, so a throwing FrameReceived or ReadError subscriber stops the
-                        // receive loop instead of killing the thread.
-                        source.Cancel();
+                        // An exception from a frame handler or from frame building is logged and
+                        // reading goes on, so a throwing FrameReceived or ReadError subscriber
+                        // neither kills the thread nor stops reception.
+                        Log.Error(e, "Receive handler failed on " + this.ToString() + ".");
                     }
                 }
 
@@ -603,6 +615,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 if (!forceTermination)
                 {
                     status = Canlib.canBusOff(memUnmanagedHandle);
+                    Canlib.canClose(memUnmanagedHandle);
                     memUnmanagedHandle = -1;
                     if (status < 0)
                     {
@@ -661,7 +674,20 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         {
             // A new thread and token source are made on every start because a finished Thread
             // cannot be restarted and a cancelled token stays cancelled.
-            createTaskThread = new Thread(this.InterfaceHelper);
+            createTaskThread = new Thread(() =>
+            {
+                try
+                {
+                    InterfaceHelper();
+                }
+                catch (KvaserException)
+                {
+                    // The exception has logged itself; a failed setup wakes Connect, which reports it.
+                    IsConnected = false;
+                    if (!token.IsCancellationRequested)
+                        deviceReady.Set();
+                }
+            });
             createTaskThread.IsBackground = true;
             source = new CancellationTokenSource();
             token = source.Token;

@@ -57,8 +57,9 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             // exception never raises a second exception.
             try
             {
-                // The factory flag is never read, so this constructor always logs this error.
-                Logger.Error( "Failed to create exception. Exception not passed into factory" );
+                // With the factory flag the logger is only initialized, and nothing is logged.
+                if ( !factory )
+                    Logger.Error( "Failed to create exception. Exception not passed into factory" );
             }
             catch ( Exception e )
             {

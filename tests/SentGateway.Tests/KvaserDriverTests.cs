@@ -58,6 +58,39 @@ namespace SentGateway.Tests
         }
 
         [Fact]
+        public void DisconnectReleasesBothHandlesAndAThrowingSubscriberStopsNoReception()
+        {
+            using var box = new VirtualBox();
+            var host = VirtualBox.Channel(0);
+            host.Configuration = new CanInterfaceConfig { BaudRate = 500000, WriteTimeout = 200, SilentMode = true };
+            host.Open();
+            host.Connect();
+            host.Disconnect();
+            host.Close();
+
+            // The silent mode ends with the channel's last handle, so a leaked receive handle keeps it.
+            host.Configuration = new CanInterfaceConfig { BaudRate = 500000, WriteTimeout = 200 };
+            var received = new BlockingCollection<FrameBase>();
+            host.FrameReceived += f => { if (f.Data[0] == 1) throw new InvalidOperationException(); received.Add(f); };
+            host.Open();
+            host.Connect();
+            try
+            {
+                Assert.Equal(InterfaceResult.Okay, box.Interface.TransmitFrame(VirtualBox.Frame(0x10, 1)));
+                Assert.Equal(InterfaceResult.Okay, box.Interface.TransmitFrame(VirtualBox.Frame(0x10, 2)));
+                Assert.True(received.TryTake(out var frame, 2000));
+                Assert.Equal(new byte[] { 2 }, frame.Data);
+                Assert.True(host.IsConnected);
+                Assert.Equal(InterfaceResult.Okay, host.TransmitFrame(VirtualBox.Frame(0x11, 3)));
+            }
+            finally
+            {
+                host.Disconnect();
+                host.Close();
+            }
+        }
+
+        [Fact]
         public void FdFrameKeepsBitRateSwitchAndLength()
         {
             CanFDInterfaceConfig Fd() => new CanFDInterfaceConfig { BaudRate = 500000, DataPhaseBaudRate = 2000000, FDType = FDType.ISO_Enabled, WriteTimeout = 200 };
