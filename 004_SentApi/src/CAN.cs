@@ -21,10 +21,9 @@ namespace SentApi
 
         #region IPORT
         /// <summary>
-        /// Starts at DEFAULT_RX_ID, not DEFAULT_TX_ID, so before it is set the box transmits on the
-        /// same identifier it listens to.
+        /// Starts at DEFAULT_TX_ID, the identifier the box listens to until it is set.
         /// </summary>
-        public uint Tx_ID { get; set; } = DEFAULT_RX_ID;
+        public uint Tx_ID { get; set; } = DEFAULT_TX_ID;
         public uint Rx_ID { get; set; } = DEFAULT_RX_ID;
         public bool ExtID { get; set; } = false;
 

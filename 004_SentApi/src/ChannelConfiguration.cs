@@ -20,11 +20,7 @@ namespace SentApi
             public byte NibbleCount { get; set; }
             public CrcMode CrcMode { get; set; }
             public Direction Direction { get; set; }
-            /// <summary>
-            /// Stored as uint, so the fractional part of the channel's decimal UnitTime is dropped
-            /// here. A value of 2.5 is saved as 2.
-            /// </summary>
-            public uint UnitTime { get; set; }
+            public decimal UnitTime { get; set; }
             public ForwardEchoMode FwEchoMode { get; set; }
             public SlowChannelMode SlowChannelMode { get; set; }
             public ushort PulsePauseFramePeriod { get; set; }
@@ -41,7 +37,7 @@ namespace SentApi
                 NibbleCount = channel.NibbleCount;
                 CrcMode = channel.CrcMode;
                 Direction = channel.Direction;
-                UnitTime = (uint)channel.UnitTime;
+                UnitTime = channel.UnitTime;
                 FwEchoMode = channel.FwEchoMode;
                 SlowChannelMode = channel.SlowChannelMode;
                 PulsePauseFramePeriod = channel.PulsePauseFramePeriod;

@@ -47,8 +47,8 @@ namespace SentApi
         }
 
         /// <summary>
-        /// Rebuilt on every read. Each read also resets SelectedConnection to the first entry and
-        /// updates Available, so binding to it has side effects.
+        /// Rebuilt on every read. Each read while not connected also resets SelectedConnection to
+        /// the first entry, and every read updates Available, so binding to it has side effects.
         /// </summary>
         public ObservableCollection<IPort> AvailableConnections
         {
@@ -81,7 +81,8 @@ namespace SentApi
                 if (output.Count > 0)
                 {
                     Available = true;
-                    SelectedConnection = output[0]; //set default value
+                    if (!IsConnected)
+                        SelectedConnection = output[0]; //set default value
 
                 }
                 else
@@ -196,7 +197,7 @@ namespace SentApi
         public void Connect()
         {
 
-            connecting = true;
+            Connecting = true;
 
             selectedConnection.Connect(baudRate);
             selectedConnection.TransmittingFailed += SelectedConnection_TransmittingFailed;

@@ -90,7 +90,7 @@ namespace SentApi
             channel.PulsePauseFramePeriod = properties.PulsePauseFramePeriod;
             channel.SlowChannelMode = properties.SlowChannelMode;
             channel.SPCEnabled = properties.SPCEnabled;
-            // The channel stores UnitTime as decimal, so the property value is converted here.
+            // Both store UnitTime as decimal, so its fraction is kept.
             channel.UnitTime = (decimal)properties.UnitTime;
             channel.SlowChannelTxCrcFault = properties.SlowChannelTxCrcFault;
             channel.SwapFastDataNibbles = properties.SwapFastDataNibbles;

@@ -15,6 +15,6 @@ namespace SentApi
         /// Sends the enum's numeric value as one data byte; values above 255 are cut to their low
         /// byte, so BaudRate.CAN_500K would not go out as 500000.
         /// </summary>
-        public static void Send(this IPort port, byte id, Enum option) => port.Send(id, new byte[] { (byte)(int)(object)option });
+        public static void Send(this IPort port, byte id, Enum option) => port.Send(id, new byte[] { (byte)Convert.ToInt64(option) });
     }
 }

@@ -26,8 +26,8 @@ namespace SentApi
             T value, bool setDirty = true, [CallerMemberName] string propertyName = null)
         {
             // A null current value always counts as a change, so assigning null over null still
-            // marks the object edited.
-            if (storage == null || !storage.Equals(value))
+            // marks the object edited, unless setDirty is false.
+            if (setDirty && (storage == null || !storage.Equals(value)))
                 IsChanged = true;
 
             // The value is stored and announced whether or not it differed.

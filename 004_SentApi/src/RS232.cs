@@ -201,8 +201,11 @@ namespace SentApi
             }
             catch (Exception)
             {
-                newbuffer = new byte[0];
-                return false;
+                // Only the failed frame is dropped, up to its ETX once its length is read, else
+                // its STX; the frames after it are parsed on.
+                int skip = messageEnd > offset ? messageEnd + 1 : offset + 1;
+                newbuffer = data.SubArray(skip, data.Length - skip);
+                return true;
             }
         }
 

@@ -38,7 +38,7 @@ namespace SentGateway.Tests
             port.ReadSN();
 
             var request = box.Next();
-            Assert.Equal((int)port.Tx_ID, request.Identifier);
+            Assert.Equal((int)CAN.DEFAULT_TX_ID, request.Identifier);
             Assert.Equal(new byte[] { 0x5A }, request.Data);
             Assert.True(replies.TryTake(out var reply, 2000));
             Assert.Equal(0x5A, reply.ID);
@@ -51,6 +51,7 @@ namespace SentGateway.Tests
             port.SetSentTxCanId(true, 0x1FF);
             Assert.Equal(new byte[] { 83, 0xFF, 0x01, 0, 0 }, box.Next().Data);
 
+            Assert.Equal(2, connector.AvailableConnections.Count);
             connector.Disconnect();
             Assert.False(connector.IsConnected);
             while (replies.TryTake(out _)) { }

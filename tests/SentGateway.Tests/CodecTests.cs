@@ -115,6 +115,8 @@ namespace SentGateway.Tests
             channel.SendFrame(port, new byte[] { 9 });
             Assert.Equal(new byte[] { 0x02, 0x01, 0x15, 0x16, 0x29 }, port.Sent.ConvertAll(s => s.Id));
             Assert.Equal(channel.GetBytes(), port.Sent[0].Data);
+            port.Send(0x16, channel.Direction);
+            Assert.Equal(new[] { (byte)Direction.Rx }, port.Sent[5].Data);
 
             Assert.Throws<Exception>(() => new Channel(3));
         }
@@ -183,7 +185,7 @@ namespace SentGateway.Tests
         public void ChannelConfigurationSurvivesXmlCloneAndSetProperties()
         {
             var channel = new Channel(2);
-            channel.FromBytes(new byte[] { 0b1100_1001, 0b1000_0011, 0x2C, 0x01, 0xE8, 0x03, 1 });
+            channel.FromBytes(new byte[] { 0b1100_1001, 0b1000_0011, 0x2D, 0x01, 0xE8, 0x03, 1 });
             var analogue = new AnalogueChannel(1) { StartBit = 4, BitLength = 8, Offset = -7, ChannelID = BoundChannel.Channel1 };
             var config = new ChannelConfiguration
             {
