@@ -160,7 +160,7 @@ namespace SentApi
 
         /// <summary>
         /// Without pulse pause the minimum is 0. With it, the minimum is (120 + 27·n)·UnitTime,
-        /// truncated; for example n=6 and UnitTime 3 give (120+162)·3 = 846.
+        /// truncated and capped at 65535; for example n=6 and UnitTime 3 give (120+162)·3 = 846.
         /// </summary>
         public UInt16 FrameTimeMin
         {
@@ -171,7 +171,7 @@ namespace SentApi
                     return 0b0000000000000000;
                 }
                 decimal time = (120 + 27 * nibbleCount) * unitTime;
-                return (UInt16)time;
+                return (UInt16)Math.Min(time, 0b1111111111111111);
             }
         }
 

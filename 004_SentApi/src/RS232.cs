@@ -90,8 +90,7 @@ namespace SentApi
                 serialPort.Open();
                 serialPort.DiscardInBuffer();
                 serialPort.DiscardOutBuffer();
-                // The handler is added on every Connect and never removed, so reconnecting adds it
-                // again.
+                // The handler is added on every Connect and removed on Disconnect.
                 serialPort.DataReceived += InvokeOnData;
                 sw.Start();
                 InvokePropertyChanged("IsConnected");
@@ -243,6 +242,7 @@ namespace SentApi
                     serialPort.DiscardInBuffer();
                     serialPort.DiscardOutBuffer();
                 }
+                serialPort.DataReceived -= InvokeOnData;
                 receivedData.Clear();
                 serialPort.Close();
                 ClearTimers();
@@ -341,7 +341,8 @@ namespace SentApi
             public byte CheckSum { get { return (byte)(ID + Lenght + Data.Sum(x => x)); } }
 
             /// <summary>
-            /// Parses from STX onward; the checksum and ETX are not checked.
+            /// Parses from STX onward; a checksum that does not match throws, and ETX is not
+            /// checked.
             /// </summary>
             public Frame(byte[] data)
             {
@@ -354,6 +355,8 @@ namespace SentApi
                 {
                     Data[i] = data[offset++];
                 }
+                if (data[offset] != CheckSum)
+                    throw new FormatException($"Checksum {data[offset]} does not match {CheckSum}.");
             }
 
             public Frame(byte id, byte[] data)

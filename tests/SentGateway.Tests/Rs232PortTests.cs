@@ -80,8 +80,9 @@ namespace SentGateway.Tests
             Assert.True(ParseUtils.Success(reply.Data));
             Assert.False(timeouts.TryTake(out _, 700));
             port.DataReceived += (s, e) => { if (e.ID == 0x16) throw new InvalidOperationException(); };
-            Write(0x02, 0x02, 0x16, 0x01, 0x19, 0x03, 0x02, 0x02, 0x15, 0x01, 0x18, 0x03);
+            Write(0x02, 0x02, 0x17, 0x01, 0x00, 0x03, 0x02, 0x02, 0x16, 0x01, 0x19, 0x03, 0x02, 0x02, 0x15, 0x01, 0x18, 0x03);
             Assert.True(replies.TryTake(out reply, 2000));
+            Assert.Equal(0x16, reply.ID);
             Assert.True(replies.TryTake(out reply, 2000));
             Assert.Equal(0x15, reply.ID);
 
