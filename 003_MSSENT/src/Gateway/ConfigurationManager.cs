@@ -23,7 +23,7 @@ namespace MS.SENT.Gateway
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(T));
 
-			TextReader textReader = new StreamReader(path);
+			using TextReader textReader = new StreamReader(path);
 			T returnValue = (T)serializer.Deserialize(textReader);
 			textReader.Close();
 			return returnValue;
@@ -33,7 +33,7 @@ namespace MS.SENT.Gateway
 		{
 			XmlSerializer serializer = new XmlSerializer(type);
 
-			TextReader textReader = new StreamReader(path);
+			using TextReader textReader = new StreamReader(path);
 			ConfigurationBase returnValue = (ConfigurationBase)serializer.Deserialize(textReader);
 			textReader.Close();
 			return returnValue;

@@ -41,21 +41,34 @@ namespace MS.SENT.Models
 
 		private void UpdateList()
 		{
-			CollectionChanged.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, _tempStorage));
-			_tempStorage.Clear();
+			// Each new item is reported on its own with its index, as WPF's collection views
+			// require; items are added on the receiving thread, so the lists are used under a lock.
+			lock (_tempStorage)
+			{
+				int index = Count - _tempStorage.Count;
+				foreach (var item in _tempStorage)
+					CollectionChanged.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index++));
+				_tempStorage.Clear();
+			}
 			OnPropertyChanged(nameof(Count));
 		}
 
 		public new void AddRange(IEnumerable<T> items)
 		{
-			base.AddRange(items);
-			_tempStorage.AddRange(items);
+			lock (_tempStorage)
+			{
+				base.AddRange(items);
+				_tempStorage.AddRange(items);
+			}
 		}
 
 		public new void Add(T item)
 		{
-			base.Add(item);
-			_tempStorage.Add(item);
+			lock (_tempStorage)
+			{
+				base.Add(item);
+				_tempStorage.Add(item);
+			}
 		}
 
 		public new void Clear()
@@ -65,8 +78,11 @@ namespace MS.SENT.Models
 
 		private void ClearList()
 		{
-			base.Clear();
-			_tempStorage.Clear();
+			lock (_tempStorage)
+			{
+				base.Clear();
+				_tempStorage.Clear();
+			}
 			CollectionChanged.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 			OnPropertyChanged(nameof(Count));
 		}

@@ -24,10 +24,12 @@ namespace MS.SENT.Models
 			foreach (var frame in Frames)
 			{
 				if(Enviroment.Current.Format == SentApi.Format.Hex)
-                    frame.TransformValues(input => int.Parse(input).ToString("X"));
+                    frame.TransformValues(input => int.TryParse(input, out int value) ? value.ToString("X") : input);
 				else
-					frame.TransformValues(input => int.Parse(input, System.Globalization.NumberStyles.HexNumber).ToString());
+					frame.TransformValues(input => int.TryParse(input, System.Globalization.NumberStyles.HexNumber, null, out int value) ? value.ToString() : input);
 			}
+			// The frames now hold the current format, so a second call converts nothing.
+			DataFormat = Enviroment.Current.Format;
 			return Frames;
 		}
 

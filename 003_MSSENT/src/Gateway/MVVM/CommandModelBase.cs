@@ -67,6 +67,8 @@ namespace MS.SENT.Gateway.MVVM
             /// </summary>
             public override PropertyDescriptorCollection GetProperties()
             {
+                // A type-level lookup has no instance, and so no commands: the type's own properties.
+                if (this.model == null) return base.GetProperties();
                 PropertyDescriptor[] propertyDescriptors = new PropertyDescriptor[this.model.Commands.Count];
 
                 int i = 0;

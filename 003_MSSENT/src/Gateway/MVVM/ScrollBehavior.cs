@@ -71,7 +71,8 @@ namespace MS.SENT.Gateway.MVVM
                         // hooked.
                         propertyDescriptor.AddValueChanged(iis, Control_Changed);
                         INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
-                        if (incc != null)
+                        // Without a scroll viewer no entry was made, and nothing is hooked.
+                        if (incc != null && scrollViewer.ContainsKey(iis))
                         {
                             incc.CollectionChanged += scrollViewer[iis].GetCollectionChangedHandler();
                         }
@@ -80,7 +81,7 @@ namespace MS.SENT.Gateway.MVVM
                     {
                         propertyDescriptor.RemoveValueChanged(iis, Control_Changed);
                         INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
-                        if (incc != null)
+                        if (incc != null && scrollViewer.ContainsKey(iis))
                         {
                             incc.CollectionChanged -= scrollViewer[iis].GetCollectionChangedHandler();
                             // Moves to the last row once more when auto-scrolling is switched off.

@@ -69,7 +69,8 @@ namespace MS.SENT.Gateway.MVVM
                         // hooked.
                         propertyDescriptor.AddValueChanged(iis, Control_Changed);
                         INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
-                        if (incc != null)
+                        // Without a scroll viewer no entry was made, and nothing is hooked.
+                        if (incc != null && scrollViewer.ContainsKey(iis))
                         {
                             incc.CollectionChanged += scrollViewer[iis].GetCollectionChangedHandler();
                         } 
@@ -78,7 +79,7 @@ namespace MS.SENT.Gateway.MVVM
                     {
                         propertyDescriptor.RemoveValueChanged(iis, Control_Changed);
                         INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
-                        if (incc != null)
+                        if (incc != null && scrollViewer.ContainsKey(iis))
                         {
                             incc.CollectionChanged -= scrollViewer[iis].GetCollectionChangedHandler();
                             // On disable the view moves up two scroll units from where it is

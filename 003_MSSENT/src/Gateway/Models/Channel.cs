@@ -145,9 +145,9 @@ namespace MS.SENT.Gateway.Models
 
         public ushort FrameTimeMin
         {
-            // Worked example: 8 nibbles at unit time 3 gives (120 + 216) * 3 = 1008. The cast to
-            // ushort wraps when the product exceeds 65535, because no clamp is applied here.
-            get => (ushort)(PulsePause ? ((120 + 27 * nibbleCount) * unitTime) : 0);
+            // Worked example: 8 nibbles at unit time 3 gives (120 + 216) * 3 = 1008. Like the
+            // maximum, the product is clamped to 65535 before the cast, so it never wraps.
+            get => (ushort)(PulsePause ? Math.Min(((120 + 27 * nibbleCount) * unitTime), 65535) : 0);
         }
         public ushort FrameTimeMax
         {

@@ -656,6 +656,10 @@ namespace MS.SENT.Gateway.Models
                 AnalogueChannel2.SetProperties(config.AnalogueChannel2);
                 AnalogueChannel1.WriteConfiguration(Port);
                 AnalogueChannel2.WriteConfiguration(Port);
+
+                ConfigRxID = config.RxID;
+                ConfigTxID = config.TxID;
+                ConfigExtID = config.ExtId;
             }
         }
 

@@ -21,29 +21,37 @@ namespace MS.SENT.Gateway.Models
             timer.Elapsed += TimerOnElapsed;
             timer.Start();
 
-            // The same id can be queued twice; a reply removes only the first match.
-            _queue.Add(new KeyValuePair<int, Timer>(id, timer));
+            // The same id can be queued twice; a reply removes only the first match. The list is
+            // shared by the sending, receiving and timer threads, so each use holds its lock.
+            lock (_queue)
+                _queue.Add(new KeyValuePair<int, Timer>(id, timer));
         }
 
         protected void RemoveTimer(int id)
         {
-            var first = _queue.FirstOrDefault(x => x.Key == id);
-
-            if (!first.Equals(null))
+            lock (_queue)
             {
-                first.Value?.Dispose();
-                _queue.Remove(first);
+                var first = _queue.FirstOrDefault(x => x.Key == id);
+
+                if (!first.Equals(null))
+                {
+                    first.Value?.Dispose();
+                    _queue.Remove(first);
+                }
             }
         }
 
         protected void ClearTimers()
         {
             // Timers are disposed before the list is cleared so none can fire afterwards.
-            foreach (var keyValuePair in _queue)
+            lock (_queue)
             {
-                keyValuePair.Value?.Dispose();
+                foreach (var keyValuePair in _queue)
+                {
+                    keyValuePair.Value?.Dispose();
+                }
+                _queue.Clear();
             }
-            _queue.Clear();
         }
 
         /// <summary>
@@ -54,22 +62,31 @@ namespace MS.SENT.Gateway.Models
         {
             try
             {
-                var first = _queue.FirstOrDefault(x => x.Value == sender as Timer);
-
-                //We already missed, but keep on trying in case it takes a while to power up on the first go
-                //This is a place holder for out of sync, but powered up
-                if (first.Key == 0)
+                KeyValuePair<int, Timer> first;
+                bool timedOut = false;
+                lock (_queue)
                 {
-                    return;
+                    first = _queue.FirstOrDefault(x => x.Value == sender as Timer);
+
+                    //We already missed, but keep on trying in case it takes a while to power up on the first go
+                    //This is a place holder for out of sync, but powered up
+                    if (first.Key == 0)
+                    {
+                        return;
+                    }
+
+                    if (!first.Equals(null) && _queue.Count > 0)
+                    {
+                        first.Value?.Dispose();
+
+                        _queue.Remove(first);
+                        timedOut = true;
+                    }
                 }
-
-                if (!first.Equals(null) && _queue.Count > 0)
-                {
-                    first.Value?.Dispose();
-
-                    _queue.Remove(first);
+                // Raised outside the lock, so a handler that sends or waits on another thread
+                // cannot deadlock with it.
+                if (timedOut)
                     ResponseTimeout?.Invoke(this, first.Key);
-                }
             }
             catch
             {

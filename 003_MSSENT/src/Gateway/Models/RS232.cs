@@ -55,8 +55,8 @@ namespace MS.SENT.Gateway.Models
 			}
 
 			/// <summary>
-			/// Expects the buffer to start at STX. The trailing checksum is read but never
-			/// compared, so a corrupt frame is still accepted.
+			/// Expects the buffer to start at STX. A checksum that does not match throws, so a
+			/// corrupt frame is not accepted.
 			/// </summary>
 			public Frame(byte[] data)
 			{
@@ -72,6 +72,8 @@ namespace MS.SENT.Gateway.Models
 				}
 				var sum = data[i];
 				var chsm = CheckSum;
+				if (sum != chsm)
+					throw new FormatException($"Checksum {sum} does not match {chsm}.");
 			}
 
 			public Frame(byte id, byte[] data)
@@ -169,13 +171,13 @@ namespace MS.SENT.Gateway.Models
 				{
 					var buffer = _SentData.Take();
 
-					// More than 500 ms since the last reset drops any partial frame, so stale
+					// More than 500 ms since the last chunk drops any partial frame, so stale
 					// bytes cannot join a new frame.
 					if (_sw.ElapsedMilliseconds > 500)
 					{
 						_DataBuffer = new byte[0];
-						_sw.Restart();
 					}
+					_sw.Restart();
 
 					_DataBuffer = _DataBuffer.Concat(buffer).ToArray();
 
@@ -269,8 +271,11 @@ namespace MS.SENT.Gateway.Models
 			}
 			catch (Exception ex)
 			{
-				buffer = new byte[0];
-				return false;
+				// Only the failed frame is dropped, up to its ETX once its length is read, else
+				// its STX; the frames after it are parsed on.
+				int skip = totalLength > startIndex ? totalLength + 1 : startIndex + 1;
+				buffer = data.SubArray(skip, data.Length - skip);
+				return true;
 			}
 		}
 
@@ -301,6 +306,7 @@ namespace MS.SENT.Gateway.Models
 				_serial.DiscardOutBuffer();
 			}
 
+			_serial.DataReceived -= _serial_DataReceived;
 			_SentData.Clear();
 			_serial.Close();
 			ClearTimers();

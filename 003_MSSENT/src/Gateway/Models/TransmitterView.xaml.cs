@@ -18,10 +18,10 @@ namespace MS.SENT.Gateway.Models
 
         protected void InitCommands()
         {
-            // All three commands call Add, which has an empty body, so none of them changes state.
+            // Each command calls its own method; their bodies are empty, so none of them changes state.
             Commands.Add("Add", new DelegateCommand((e) => Add()));
-            Commands.Add("Remove", new DelegateCommand((e) => Add()));
-            Commands.Add("Copy", new DelegateCommand((e) => Add()));
+            Commands.Add("Remove", new DelegateCommand((e) => Remove(e as IMessage)));
+            Commands.Add("Copy", new DelegateCommand((e) => Copy()));
         }
 
         void Add()

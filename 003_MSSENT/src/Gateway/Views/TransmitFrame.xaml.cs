@@ -185,13 +185,14 @@ namespace MS.SENT.Gateway.Views
             {
                 case Format.Hex:
                     // The values are converted from decimal text to hex text, for example "12"
-                    // becomes "C". This assumes the values were decimal before the switch.
-                    Frames.ForEach(x => x.TransformValues((input) => Int32.Parse(input).ToString("X")));
+                    // becomes "C". This assumes the values were decimal before the switch; text
+                    // that does not parse, such as an empty cell, is left as it is.
+                    Frames.ForEach(x => x.TransformValues((input) => Int32.TryParse(input, out int value) ? value.ToString("X") : input));
                     break;
                 case Format.Dec:
                     // The values are converted from hex text to decimal text, for example "C"
                     // becomes "12".
-                    Frames.ForEach(x => x.TransformValues((input) => Int32.Parse(input, System.Globalization.NumberStyles.HexNumber).ToString()));
+                    Frames.ForEach(x => x.TransformValues((input) => Int32.TryParse(input, System.Globalization.NumberStyles.HexNumber, null, out int value) ? value.ToString() : input));
                     break;
             }
         }

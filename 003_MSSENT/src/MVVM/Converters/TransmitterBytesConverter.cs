@@ -40,9 +40,9 @@ namespace MS.SENT.MVVM.Converters
             }
             catch
             {
-                return 255;
+                return (byte)255;
             }
-            return 255;
+            return (byte)255;
 		}
 
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)

@@ -25,13 +25,13 @@ namespace MS.SENT.Gateway.MVVM.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Unparsable text yields 0 rather than an error; a match returns uint but the fallback
-            // is a boxed int.
+            // Unparsable text yields 0 rather than an error; both are uint, the type of the bound
+            // ids.
             if (uint.TryParse((string)value, System.Globalization.NumberStyles.HexNumber, culture, out uint result))
             {
                 return result;
             }
-            return 0;
+            return 0u;
         }
     }
 }

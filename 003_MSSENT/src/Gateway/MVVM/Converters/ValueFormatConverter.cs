@@ -59,9 +59,8 @@ namespace MS.SENT.Gateway.MVVM.Converters
                             }
                             else
                             {
-                                // The boxed int 0 is returned where a byte is expected. The
-                                // binding engine converts it.
-                                return 0;
+                                // A byte 0, of the type the source expects.
+                                return (byte)0;
                             }
                         case Format.Hex:
                             if (byte.TryParse(value.ToString(), NumberStyles.HexNumber, culture, out vv))
@@ -70,7 +69,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
                             }
                             else
                             {
-                                return 0;
+                                return (byte)0;
                             }
                         default:
                             throw new Exception(string.Format("Unsupport fomat:{0}", Models.Enviroment.Current.Format));
@@ -89,7 +88,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
                             }
                             else
                             {
-                                return 0;
+                                return (ushort)0;
                             }
                         case Format.Hex:
                             if (ushort.TryParse(value.ToString(), NumberStyles.HexNumber, culture, out v))
@@ -98,7 +97,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
                             }
                             else
                             {
-                                return 0;
+                                return (ushort)0;
                             }
                         default:
                             throw new Exception(string.Format("Unsupport fomat:{0}", Models.Enviroment.Current.Format));

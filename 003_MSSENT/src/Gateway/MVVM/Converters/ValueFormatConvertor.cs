@@ -25,9 +25,8 @@ namespace MS.SENT.Gateway.MVVM.Converters
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Reference equality on objects. Two boxed values that are equal but separate compare
-            // false, so this only works for the same instance or an interned string.
-            return value == Value;
+            // Value equality, so two boxed values or strings that are equal but separate match.
+            return Equals(value, Value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
