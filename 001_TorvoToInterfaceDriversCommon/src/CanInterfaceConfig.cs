@@ -1,5 +1,3 @@
-using System;
-
 namespace TorvoTo.InterfaceDrivers.Common
 {
     /// <summary>

@@ -7,8 +7,8 @@ namespace TorvoTo.InterfaceDrivers.Common
     {
         public InterfaceConfigBase()
         {
-            // The default is 500000, which is 500 kbit/s. Silent mode defaults to false.
-            this._baudRate = 500000;
+            // The default is 500 kbit/s. Silent mode defaults to false.
+            this._baudRate = (int)Common.BaudRate.B500;
         }
 
         private int _baudRate;
