@@ -9,7 +9,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
     public static class Helper
     {
         /// <summary>
-        /// Flags used in Kvaser descibing frame characteristics
+        /// Flags used in Kvaser describing frame characteristics
         /// </summary>
         [Flags]
         public enum Flags
@@ -56,7 +56,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         }
 
         /// <summary>
-        /// Decodes the kvaser flags to set a CAN frame proeprty skewing the CAN-FD frame as the allowed frame
+        /// Decodes the kvaser flags to set the properties of a classic CAN frame
         /// </summary>
         /// <param name="frame">Frame to modify</param>
         /// <param name="flags">Kvaser flags</param>
@@ -94,9 +94,9 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         public static int GetKvaserFlags(this CanFrame frame)
         {
             // STD is never set, so a standard-ID frame produces 0 when it has no other properties.
-            var flags = frame.IsErrorFrame ? Convert.ToInt32( Flags.ERROR_FRAME ) : 0;
-            flags |= frame.IsExtended ? Convert.ToInt32( Flags.EXT ) : 0;
-            flags |= frame.IsRemote ? Convert.ToInt32( Flags.RTR ) : 0;
+            var flags = frame.IsErrorFrame ? ( int )Flags.ERROR_FRAME : 0;
+            flags |= frame.IsExtended ? ( int )Flags.EXT : 0;
+            flags |= frame.IsRemote ? ( int )Flags.RTR : 0;
 
             return flags;
         }
@@ -110,12 +110,12 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         {
             // FDF is always set so the library sends the frame as CAN-FD; for example,
             // BitRateSwitch plus IsExtended gives 65536 | 131072 | 4 = 196612.
-            var flags = Convert.ToInt32( Flags.FDF );
+            var flags = ( int )Flags.FDF;
             // ESI is read on receive but never written, since the error-passive indicator is set
             // by the sender's controller state, not by the caller.
-            flags |= frame.BitRateSwitch ? Convert.ToInt32( Flags.BRS ) : 0;
-            flags |= frame.IsErrorFrame ? Convert.ToInt32( Flags.ERROR_FRAME ) : 0;
-            flags |= frame.IsExtended ? Convert.ToInt32( Flags.EXT ) : 0;
+            flags |= frame.BitRateSwitch ? ( int )Flags.BRS : 0;
+            flags |= frame.IsErrorFrame ? ( int )Flags.ERROR_FRAME : 0;
+            flags |= frame.IsExtended ? ( int )Flags.EXT : 0;
 
             return flags;
         }

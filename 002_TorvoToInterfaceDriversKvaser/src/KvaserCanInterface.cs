@@ -32,11 +32,11 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         private const int IoctlSetTimerScale = 6;
         private const int UsbThrottleValue = 10;
 
-        private Thread createTaskThread;
+        private Thread receiveThread;
         private static Logger Log = LogManager.GetCurrentClassLogger();
         public static KvaserInterfaceFactory Factory = new KvaserInterfaceFactory();
 
-        private int memUnmanagedHandle;  //The handle of the channel used by the receive thread.
+        private int receiveHandle;  //The handle of the channel used by the receive thread.
         private int canHandle; //The handle of the channel used to configure and transmit.
         private CancellationTokenSource source;
         private CancellationToken token;
@@ -130,15 +130,15 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             }
         }
 
-        private List<InterfaceError> _interfaceErrorList;
+        private List<InterfaceError> _ignoredReadErrors;
 
         /// <summary>
         /// A list of loggable read errors, the receive thread is ignoring.
         /// </summary>
         public List<InterfaceError> IgnoredReadErrors
         {
-            get { return _interfaceErrorList; }
-            set { _interfaceErrorList = value; }
+            get { return _ignoredReadErrors; }
+            set { _ignoredReadErrors = value; }
         }
 
         //Getter for the Configuration as a CanInterfaceConfig, only for the Kvaser interface.
@@ -206,7 +206,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
 
             // -1 marks a handle as not open; Open, Connect, Close and the receive thread all test
             // the sign of the handle.
-            memUnmanagedHandle = canHandle = -1;
+            receiveHandle = canHandle = -1;
             listenerReady = new EventWaitHandle(false, EventResetMode.AutoReset);
             //Create a new channel configuration
 
@@ -214,15 +214,15 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             ChannelID = index;
             SerialNumber = serialNumber;
 
-            _interfaceErrorList = new List<InterfaceError>();
+            _ignoredReadErrors = new List<InterfaceError>();
 
             this.configuration = new CanInterfaceConfig();
 
             deviceReady = new EventWaitHandle(false, EventResetMode.AutoReset);
             source = new CancellationTokenSource();
             token = source.Token;
-            createTaskThread = new Thread(this.InterfaceHelper);
-            createTaskThread.IsBackground = true;
+            receiveThread = new Thread(this.ReceiveLoop);
+            receiveThread.IsBackground = true;
             readingFinished = new EventWaitHandle(false, EventResetMode.AutoReset);
         }
 
@@ -369,7 +369,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                     return status.ResultTranslator();
                 }
 
-                // IsConnected is set before StartListener because InterfaceHelper checks it at
+                // IsConnected is set before StartListener because ReceiveLoop checks it at
                 // entry and otherwise takes the error branch.
                 IsConnected = true;
                 try
@@ -506,27 +506,27 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         /// Only used by the receive thread when opened.
         /// Loop continuously checking received messages and counters.
         /// </summary>
-        private void InterfaceHelper()
+        private void ReceiveLoop()
         {
             if (canHandle >= 0 && IsConnected)
             {
                 Log.Info("CAN Interface: " + this.ToString() + " started reading.");
 
                 // The receive thread opens its own handle on the same channel with the same flags
-                // as Open, so reads happen on memUnmanagedHandle while canHandle stays free for
+                // as Open, so reads happen on receiveHandle while canHandle stays free for
                 // configuration and transmit.
-                memUnmanagedHandle = Canlib.canOpenChannel(ChannelID, (CanInterfaceConfiguration is CanFDInterfaceConfig) ? Canlib.canOPEN_ACCEPT_VIRTUAL | (CanFDInterfaceConfiguration.FDType == FDType.ISO_Enabled ? Canlib.canOPEN_CAN_FD : Canlib.canOPEN_CAN_FD_NONISO) : Canlib.canOPEN_ACCEPT_VIRTUAL);
-                if (memUnmanagedHandle < 0)
+                receiveHandle = Canlib.canOpenChannel(ChannelID, (CanInterfaceConfiguration is CanFDInterfaceConfig) ? Canlib.canOPEN_ACCEPT_VIRTUAL | (CanFDInterfaceConfiguration.FDType == FDType.ISO_Enabled ? Canlib.canOPEN_CAN_FD : Canlib.canOPEN_CAN_FD_NONISO) : Canlib.canOPEN_ACCEPT_VIRTUAL);
+                if (receiveHandle < 0)
                 {
                     throw new KvaserException("Read thread initializing failed.", this);
                 }
-                //memUnmanagedHandle bus on
-                Canlib.canStatus status = Canlib.canBusOn(memUnmanagedHandle);
+                //receiveHandle bus on
+                Canlib.canStatus status = Canlib.canBusOn(receiveHandle);
 
                 if (status < 0)
                 {
-                    Canlib.canClose(memUnmanagedHandle);
-                    memUnmanagedHandle = -1;
+                    Canlib.canClose(receiveHandle);
+                    receiveHandle = -1;
                     throw new KvaserException("Bus set on failed.", status, this, null);
                 }
 
@@ -534,20 +534,20 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 {
                     // With TxEcho off, local echo is turned off on the receive handle only, so
                     // frames sent through canHandle do not come back through the receive loop.
-                    status = Canlib.canIoCtl(memUnmanagedHandle, IoctlSetLocalTxEcho, 0);
+                    status = Canlib.canIoCtl(receiveHandle, IoctlSetLocalTxEcho, 0);
                     if (status < 0)
                     {
                         // If the TX echo configuration does not succeed, we need to call bus off
-                        Canlib.canStatus ht = Canlib.canBusOff(memUnmanagedHandle);
-                        Canlib.canClose(memUnmanagedHandle);
-                        memUnmanagedHandle = -1;
-                        throw new KvaserException("Device TX echo configuration failed.", status, this, ht < 0 ? new KvaserException("Bus off failed on dummy channel.", status, this, null) : null);
+                        Canlib.canStatus busOffStatus = Canlib.canBusOff(receiveHandle);
+                        Canlib.canClose(receiveHandle);
+                        receiveHandle = -1;
+                        throw new KvaserException("Device TX echo configuration failed.", status, this, busOffStatus < 0 ? new KvaserException("Bus off failed on dummy channel.", status, this, null) : null);
                     }
                 }
 
                 // The return status of this call is not checked, so a failure here does not stop
                 // reading.
-                Canlib.canIoCtl(memUnmanagedHandle, IoctlSetTimerScale, 1);
+                Canlib.canIoCtl(receiveHandle, IoctlSetTimerScale, 1);
 
                 // Connect blocks on deviceReady, so this Set must come after every setup step; if
                 // setup throws first, StartListener's thread signals it with IsConnected cleared.
@@ -567,7 +567,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                         // canReadWait blocks at most 50 ms, so the cancellation token is checked
                         // at least that often and TerminateListener's 2 second join normally sees
                         // the loop exit.
-                        status = Canlib.canReadWait(memUnmanagedHandle, out id, msg, out dlc, out flags, out time, 50); // The CancellationToken is checked every 50ms
+                        status = Canlib.canReadWait(receiveHandle, out id, msg, out dlc, out flags, out time, 50); // The CancellationToken is checked every 50ms
                         if (status >= 0)
                         {
                             // Copy just the data, and not the empty bytes.
@@ -611,12 +611,12 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 }
 
                 // A forced termination skips bus off on the receive handle, leaving
-                // memUnmanagedHandle as it was.
+                // receiveHandle as it was.
                 if (!forceTermination)
                 {
-                    status = Canlib.canBusOff(memUnmanagedHandle);
-                    Canlib.canClose(memUnmanagedHandle);
-                    memUnmanagedHandle = -1;
+                    status = Canlib.canBusOff(receiveHandle);
+                    Canlib.canClose(receiveHandle);
+                    receiveHandle = -1;
                     if (status < 0)
                     {
                         throw new KvaserException("Bus set off failed.", status, this, null);
@@ -628,7 +628,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 // This branch runs when the thread starts without an open, connected channel;
                 // cancelling first lets a waiting caller see the listener as stopped.
                 source.Cancel();
-                memUnmanagedHandle = -1;
+                receiveHandle = -1;
                 //If the connection was never open or was terminated
                 if (canHandle < 0)
                 {
@@ -657,13 +657,13 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             forceTermination = forced;
             source.Cancel();
 
-            if (createTaskThread.IsAlive)
+            if (receiveThread.IsAlive)
             {
                 //waits the thread to die.
-                createTaskThread.Join(TimeSpan.FromSeconds(2));
+                receiveThread.Join(TimeSpan.FromSeconds(2));
 
-                if (createTaskThread.IsAlive)
-                    createTaskThread.Abort();
+                if (receiveThread.IsAlive)
+                    receiveThread.Abort();
             }
         }
 
@@ -674,11 +674,11 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         {
             // A new thread and token source are made on every start because a finished Thread
             // cannot be restarted and a cancelled token stays cancelled.
-            createTaskThread = new Thread(() =>
+            receiveThread = new Thread(() =>
             {
                 try
                 {
-                    InterfaceHelper();
+                    ReceiveLoop();
                 }
                 catch (KvaserException)
                 {
@@ -688,10 +688,10 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                         deviceReady.Set();
                 }
             });
-            createTaskThread.IsBackground = true;
+            receiveThread.IsBackground = true;
             source = new CancellationTokenSource();
             token = source.Token;
-            createTaskThread.Start();
+            receiveThread.Start();
         }
 
         //Convert CanInterfaceChannel to string.

@@ -22,7 +22,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         public Exception LoggerException { get; private set; }
 
         /// <summary>
-        /// Gets a descriptive message about the internal issue that also prives detail about the exception.
+        /// Gets a descriptive message about the internal issue that also provides detail about the exception.
         /// This message is designed to be presented to the user
         /// </summary>
         public string InnerMessage
@@ -38,7 +38,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         }
 
         /// <summary>
-        /// Gets the code for the underlaying issue
+        /// Gets the code for the underlying issue
         /// </summary>
         public InterfaceError InnerCode { get; private set; }
 

@@ -40,8 +40,8 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         /// <returns>IEnumerable of current interface objects</returns>
         public IEnumerable<IInterface> GetInterfaces()
         {
-            List<IInterface> channelNames = new List<IInterface>();
-            object channelInfo;
+            List<IInterface> interfaces = new List<IInterface>();
+            object channelName;
 
             // Negative statuses are library errors and are cast to InterfaceError so the exception
             // can look up their text.
@@ -55,7 +55,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             {
                 // Channel indexes run from 0 up to the count, and any failure for one channel
                 // aborts the whole listing instead of skipping it.
-                result = Canlib.canGetChannelData( i, Canlib.canCHANNELDATA_CHANNEL_NAME, out channelInfo );
+                result = Canlib.canGetChannelData( i, Canlib.canCHANNELDATA_CHANNEL_NAME, out channelName );
                 if ( result < 0 )
                 {
                     throw new KvaserException( $"Error getting kvaser channel {i} card description", ( InterfaceError )result );
@@ -67,22 +67,22 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                 {
                     // The serial number is read before the null check on the name, so a failure
                     // here throws even for a channel that would have been skipped.
-                    throw new KvaserException( $"Error getting kvaser channel {i} unique ID from ({channelInfo})", ( InterfaceError )result );
+                    throw new KvaserException( $"Error getting kvaser channel {i} unique ID from ({channelName})", ( InterfaceError )result );
                 }
 
                 // Channels with no name are skipped, so the returned list can be shorter than the
                 // channel count.
-                if ( channelInfo != null )
+                if ( channelName != null )
                 {
                     // The name must come back as a string and the serial number as a boxed long,
                     // or these casts throw InvalidCastException.
-                    var driver = KvaserCanInterface.Create( ( string )channelInfo, i, ( long )kvaserUniqueId );
-                    channelNames.Add( driver );
+                    var driver = KvaserCanInterface.Create( ( string )channelName, i, ( long )kvaserUniqueId );
+                    interfaces.Add( driver );
                     Log.Info( "Found Kvaser Interface: " + driver.ToString() );
                 }
             }
 
-            return channelNames;
+            return interfaces;
         }
 
         /// <summary>
