@@ -81,12 +81,12 @@ namespace SentApi
             switch (_analogueChannelId)
             {
                 case 1:
-                    port?.Send(0x48, new byte[0]);
-                    port?.Send(0x46, new byte[0]);
+                    port?.Send(MessageID.DAC1.ReadLimits, new byte[0]);
+                    port?.Send(MessageID.DAC1.ReadConfig, new byte[0]);
                     break;
                 case 2:
-                    port?.Send(0x4C, new byte[0]);
-                    port?.Send(0x4A, new byte[0]);
+                    port?.Send(MessageID.DAC2.ReadLimits, new byte[0]);
+                    port?.Send(MessageID.DAC2.ReadConfig, new byte[0]);
                     break;
             }
         }
@@ -95,12 +95,12 @@ namespace SentApi
             switch (_analogueChannelId)
             {
                 case 1:
-                    port?.Send(0x47, GetDacConfigBytes());
-                    port?.Send(0x49, GetDacLimitsBytes());
+                    port?.Send(MessageID.DAC1.WriteConfig, GetDacConfigBytes());
+                    port?.Send(MessageID.DAC1.WriteLimits, GetDacLimitsBytes());
                     break;
                 case 2:
-                    port?.Send(0x4B, GetDacConfigBytes());
-                    port?.Send(0x4D, GetDacLimitsBytes());
+                    port?.Send(MessageID.DAC2.WriteConfig, GetDacConfigBytes());
+                    port?.Send(MessageID.DAC2.WriteLimits, GetDacLimitsBytes());
                     break;
             }
             // Marks the current values as unchanged once they have been sent, whether or not the

@@ -1,6 +1,5 @@
 using TorvoTo.InterfaceDrivers.Common;
 using TorvoTo.InterfaceDrivers.Kvaser;
-using SentApi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,7 +26,7 @@ namespace SentApi
         public uint Rx_ID { get; set; } = DEFAULT_RX_ID;
         public bool ExtID { get; set; } = false;
 
-        private TorvoTo.InterfaceDrivers.Kvaser.KvaserCanInterface port;
+        private KvaserCanInterface port;
 
         public event EventHandler TransmittingFailed;
 
@@ -46,9 +45,9 @@ namespace SentApi
             }
         }
         #endregion
-        public CAN(KvaserCanInterface kvaseCanI)
+        public CAN(KvaserCanInterface kvaserInterface)
         {
-            port = kvaseCanI;
+            port = kvaserInterface;
             port.FrameReceived += InvokeOnData;
         }
 
@@ -132,19 +131,19 @@ namespace SentApi
 
         public void ReadHW()
         {
-            Send(0x5B, new byte[0]);
+            Send(MessageID.ReadHwInfo, new byte[0]);
         }
         public void ReadSN()
         {
-            Send(0x5A, new byte[0]);
+            Send(MessageID.ReadSN, new byte[0]);
         }
         public void ReadSW()
         {
-            Send(0x5C, new byte[0]);
+            Send(MessageID.ReadSwInfo, new byte[0]);
         }
         public void ReadStatus()
         {
-            Send(0x5D, new byte[0]);
+            Send(MessageID.ReadStatus, new byte[0]);
         }
         /// <summary>
         /// Frame layout is [id, data...]. The timer is armed before transmitting, and a failed
@@ -152,17 +151,15 @@ namespace SentApi
         /// </summary>
         public void Send(byte id, byte[] data)
         {
-            List<byte> datas = new List<byte>(data);
-            datas.Insert(0, id);
+            List<byte> frameData = new List<byte>(data);
+            frameData.Insert(0, id);
 
-            CanFrame frame = new CanFrame((int)Tx_ID, datas.ToArray(), 0, 0);
+            CanFrame frame = new CanFrame((int)Tx_ID, frameData.ToArray(), 0, 0);
             frame.IsExtended = this.ExtID;
 
             AddTimer(id);
             if (port.TransmitFrame(frame) != InterfaceResult.Success)
                 TransmittingFailed?.Invoke(this, EventArgs.Empty);
-
-            return;
         }
 
 
@@ -183,24 +180,24 @@ namespace SentApi
         public void SetRxID(uint id)
         {
             byte[] id_bytes = BitConverter.GetBytes(id);
-            Send(0x57, id_bytes);
+            Send(MessageID.WriteTxID, id_bytes);
         }
 
         public void SetTxID(uint id)
         {
             byte[] id_bytes = BitConverter.GetBytes(id);
-            Send(0x55, id_bytes);
+            Send(MessageID.WriteRxID, id_bytes);
 
         }
 
         /// <summary>
-        /// false selects command 82 and true selects 83.
+        /// false selects channel 1's command and true channel 2's.
         /// </summary>
         public void SetSentTxCanId(bool channel, uint id)
         {
-            byte cmd = 82;
+            byte cmd = MessageID.WriteSent1TxCanId;
             if (channel)
-                cmd = 83;
+                cmd = MessageID.WriteSent2TxCanId;
 
             byte[] id_bytes = BitConverter.GetBytes(id);
             Send(cmd, id_bytes);
@@ -218,7 +215,7 @@ namespace SentApi
 
             BitConverter.GetBytes((uint)baudRate).CopyTo(data, 0);
             data[4] = DEFAULT_SAMPLE_POINT;
-            Send(0x51, data);
+            Send(MessageID.WriteCanConfig, data);
         }
 
 

@@ -67,8 +67,8 @@ namespace SentApi
         public bool Started { get => started; set => OnPropertyChanged(ref started, value); }
 
         public bool IsTX => direction == Direction.Tx;
-		
-		public int ChannelID { get; set; }
+
+        public int ChannelID { get; set; }
 
         public bool ShowBindingWarning { get; set; }
 
@@ -168,10 +168,10 @@ namespace SentApi
             {
                 if (!PulsePause)
                 {
-                    return 0b0000000000000000;
+                    return 0;
                 }
                 decimal time = (120 + 27 * nibbleCount) * unitTime;
-                return (UInt16)Math.Min(time, 0b1111111111111111);
+                return (UInt16)Math.Min(time, UInt16.MaxValue);
             }
         }
 
@@ -185,10 +185,10 @@ namespace SentApi
             {
                 if (!PulsePause)
                 {
-                    return 0b1111111111111111;
+                    return UInt16.MaxValue;
                 }
                 long time = (long)((848 + 12 * nibbleCount) * unitTime);
-                return (UInt16)Math.Min(time, 0b1111111111111111);
+                return (UInt16)Math.Min(time, UInt16.MaxValue);
             }
         }
 
@@ -207,23 +207,23 @@ namespace SentApi
             switch (id)
             {
                 case 1:
-                    readConfigID = 0x01;
-                    writeConfigID = 0x02;
-                    writeCounterID = 0x2C;
+                    readConfigID = MessageID.Channel1.ReadConfig;
+                    writeConfigID = MessageID.Channel1.WriteConfig;
+                    writeCounterID = MessageID.Channel1.WriteCounterConfig;
 
-                    startID = 0x15;
-                    stopID = 0x16;
-                    sendID = 0x29;
+                    startID = MessageID.Channel1.Start;
+                    stopID = MessageID.Channel1.Stop;
+                    sendID = MessageID.Channel1.TransmitFast;
 
                     break;
                 case 2:
-                    readConfigID = 0x0B;
-                    writeConfigID = 0x0C;
-                    writeCounterID = 0x36;
+                    readConfigID = MessageID.Channel2.ReadConfig;
+                    writeConfigID = MessageID.Channel2.WriteConfig;
+                    writeCounterID = MessageID.Channel2.WriteCounterConfig;
 
-                    startID = 0x1F;
-                    stopID = 0x20;
-                    sendID = 0x33;
+                    startID = MessageID.Channel2.Start;
+                    stopID = MessageID.Channel2.Stop;
+                    sendID = MessageID.Channel2.TransmitFast;
 
                     break;
                 default:
@@ -264,8 +264,7 @@ namespace SentApi
             UnitTime = (decimal)BitConverter.ToUInt16(new byte[] { data[2], data[3] }, 0) / 100;
             PulsePauseFramePeriod = BitConverter.ToUInt16(new byte[] { data[4], data[5] }, 0);
             if (data.Length == 7)
-                SwapFastDataNibbles = (data[6] == 1) ? true : false;
-            var t = this.GetBytes();
+                SwapFastDataNibbles = data[6] == 1;
             // IsSet becomes true only after one full parse from device data.
             IsSet = true;
 
@@ -303,7 +302,7 @@ namespace SentApi
             PulsePause = byte1.GetBit(PulsePauseBit);
             SPCEnabled = byte1.GetBit(SPCEnabledBit);
             SlowChannelMode = (SlowChannelMode)((byte1 & SlowChannelModeMask) >> 3);
-            SlowChannelTxCrcFault = ((byte1 & 0b1000000) >> 6 == 1) ? true : false;
+            SlowChannelTxCrcFault = (byte1 & 0b1000000) >> 6 == 1;
 
         }
 

@@ -14,8 +14,8 @@ namespace SentApi
     /// </summary>
     public class Connector : ModelBase
     {
-        const BaudRate DefBR_RS232 = SentApi.BaudRate.RS232_115200;
-        const BaudRate DefBR_CAN = SentApi.BaudRate.CAN_500K;
+        const BaudRate DefaultRs232BaudRate = SentApi.BaudRate.RS232_115200;
+        const BaudRate DefaultCanBaudRate = SentApi.BaudRate.CAN_500K;
 
         private InterfaceType selectedInterface = InterfaceType.RS232;
         private BaudRate baudRate;
@@ -117,15 +117,14 @@ namespace SentApi
                             // no attribute would throw here.
                             if (attribute.ResourceType == typeof(RS232))
                             {
-                                BaudRate t = val;
-                                output.Add(new KeyValuePair<string, BaudRate>(attribute.Name, t));
+                                output.Add(new KeyValuePair<string, BaudRate>(attribute.Name, val));
                             }
                             break;
                         case InterfaceType.CAN:
                             if (attribute.ResourceType == typeof(CAN))
                             {
-                                // CAN rates below 125000 are left out of the list.
-                                if (((int)val < 125000))
+                                // CAN rates below 125K are left out of the list.
+                                if (val < SentApi.BaudRate.CAN_125K)
                                     continue;
                                 output.Add(new KeyValuePair<string, BaudRate>(attribute.Name, val));
                             }
@@ -141,9 +140,9 @@ namespace SentApi
             get { return baudRate; }
             set
             {
-                // A null value falls back to 500000 for CAN and 1 otherwise, so the stored rate is
-                // never null.
-                this.baudRate = value ?? (SentApi.BaudRate)(this.SelectedInterface == InterfaceType.CAN ? 500000 : 1); //just to handle null
+                // A null value falls back to the default rate of the interface, so the stored rate
+                // is never null.
+                this.baudRate = value ?? (this.SelectedInterface == InterfaceType.CAN ? DefaultCanBaudRate : DefaultRs232BaudRate);
                 InvokePropertyChanged(nameof(BaudRate));
                 InvokePropertyChanged(nameof(Available));
             }

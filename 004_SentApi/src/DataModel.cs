@@ -98,7 +98,7 @@ namespace SentApi
             return model;
         }
 
-        public byte[] ParseSlowFrame() { 
+        public byte[] GetSlowFrameBytes() { 
             byte[] data = new byte[5];
 
             // Throws if the ID was never set, since the nullable cast needs a value.

@@ -82,10 +82,10 @@ namespace SentApi
                 buffer = new byte[0];
                 receivedData.Clear();
 
-                var brdisplayAttribute = baudRate.GetAttributeOfType<DisplayAttribute>();
+                var displayAttribute = baudRate.GetAttributeOfType<DisplayAttribute>();
                 // The serial speed comes from the Display name, so a CAN member's name such as
                 // "500K" fails int.Parse and is caught as a failed open.
-                serialPort.BaudRate = int.Parse(brdisplayAttribute.Name);
+                serialPort.BaudRate = int.Parse(displayAttribute.Name);
                 serialPort.ReadBufferSize = 16384;
                 serialPort.Open();
                 serialPort.DiscardInBuffer();
@@ -212,7 +212,7 @@ namespace SentApi
         {
             // A reply cancels the pending timeout for its ID before listeners see the data.
             RemoveTimer(frame.ID);
-            DataReceived?.Invoke(this, new DataEventArgs((byte)frame.ID, frame.Data, null));
+            DataReceived?.Invoke(this, new DataEventArgs(frame.ID, frame.Data, null));
         }
 
         public void StartChannel(int id)
@@ -222,7 +222,7 @@ namespace SentApi
 
         public void Send(byte id, byte[] data)
         {
-            Frame txframe = new Frame((byte)id, (byte[])data);
+            Frame txframe = new Frame(id, data);
             byte[] frameBytes = txframe.GetBytes();
             serialPort.Write(frameBytes, 0, frameBytes.Length);
             // Starts the response timer only after the write succeeds; a write timeout throws
@@ -263,8 +263,8 @@ namespace SentApi
         {
             // These reads write directly and start no response timer, so they never raise
             // ResponseTimeout.
-            Frame rxframe = new Frame((byte)MessageIDs.Read_SN_Info, new byte[0]);
-            byte[] frameBytes = rxframe.GetBytes();
+            Frame txframe = new Frame((byte)MessageIDs.Read_SN_Info, new byte[0]);
+            byte[] frameBytes = txframe.GetBytes();
             serialPort.Write(frameBytes, 0, frameBytes.Length);
         }
 
@@ -273,8 +273,8 @@ namespace SentApi
         /// </summary>
         public void ReadHW()
         {
-            Frame rxframe = new Frame((byte)MessageIDs.Read_HW_Info, new byte[0]);
-            byte[] frameBytes = rxframe.GetBytes();
+            Frame txframe = new Frame((byte)MessageIDs.Read_HW_Info, new byte[0]);
+            byte[] frameBytes = txframe.GetBytes();
             serialPort.Write(frameBytes, 0, frameBytes.Length);
         }
         /// <summary>
@@ -282,8 +282,8 @@ namespace SentApi
         /// </summary>
         public void ReadSW()
         {
-            Frame rxframe = new Frame((byte)MessageIDs.Read_SW_Info, new byte[0]);
-            byte[] frameBytes = rxframe.GetBytes();
+            Frame txframe = new Frame((byte)MessageIDs.Read_SW_Info, new byte[0]);
+            byte[] frameBytes = txframe.GetBytes();
             serialPort.Write(frameBytes, 0, frameBytes.Length);
         }
 
@@ -292,8 +292,8 @@ namespace SentApi
         /// </summary>
         public void ReadStatus()
         {
-            Frame rxframe = new Frame((byte)MessageIDs.Read_Status, new byte[0]);
-            byte[] frameBytes = rxframe.GetBytes();
+            Frame txframe = new Frame((byte)MessageIDs.Read_Status, new byte[0]);
+            byte[] frameBytes = txframe.GetBytes();
             serialPort.Write(frameBytes, 0, frameBytes.Length);
         }
 
@@ -330,7 +330,7 @@ namespace SentApi
             /// <summary>
             /// Gets data length
             /// </summary>
-            public byte Lenght { get { return (byte)(Data.Length + 1); } }
+            public byte Length { get { return (byte)(Data.Length + 1); } }
             public byte ID { get; set; }
             public byte[] Data { get; set; }
 
@@ -338,7 +338,7 @@ namespace SentApi
             /// <summary>
             /// An 8-bit sum that wraps, for example ID 0x5A with length 1 and no data gives 0x5B.
             /// </summary>
-            public byte CheckSum { get { return (byte)(ID + Lenght + Data.Sum(x => x)); } }
+            public byte CheckSum { get { return (byte)(ID + Length + Data.Sum(x => x)); } }
 
             /// <summary>
             /// Parses from STX onward; a checksum that does not match throws, and ETX is not
@@ -370,7 +370,7 @@ namespace SentApi
                 int position = 0;
                 byte[] b = new byte[Data.Length + 5];
                 b[position++] = STX;
-                b[position++] = Lenght;
+                b[position++] = Length;
                 b[position++] = ID;
                 foreach (byte d in Data)
                 {
@@ -383,7 +383,7 @@ namespace SentApi
 
             public override string ToString()
             {
-                return $"LEN: {{{Lenght}}}, ID:{{{ID}}}, DATA: {{{string.Join(",", Data)}}}, CHKSUM: {{{CheckSum}}}";
+                return $"LEN: {{{Length}}}, ID:{{{ID}}}, DATA: {{{string.Join(",", Data)}}}, CHKSUM: {{{CheckSum}}}";
             }
         }
     }

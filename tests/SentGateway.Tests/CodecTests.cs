@@ -65,7 +65,7 @@ namespace SentGateway.Tests
             Assert.Equal(0x15, msg.CrcReceived);
             Assert.Equal(0x2A, msg.CrcCalculated);
             Assert.Equal(enhanced, msg.GetSlowFrameBytes());
-            Assert.Equal(enhanced, DataModel.ParseSlowFrame(enhanced).ParseSlowFrame());
+            Assert.Equal(enhanced, DataModel.ParseSlowFrame(enhanced).GetSlowFrameBytes());
 
             var shortSerial = new byte[] { 0x05, 0x07, 0x00, 0x03, 0x04 };
             msg = Message.ParseSlowFrame(shortSerial, Direction.Rx, 1);
