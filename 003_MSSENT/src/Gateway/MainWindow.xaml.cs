@@ -83,13 +83,13 @@ namespace MS.SENT.Gateway
             {
                 // Only indices, the port text and the number format are saved. The port is left
                 // unset when none is selected.
-                var newconf = new SentApi.Configuration();
-                newconf.SelectedInterface = this.interfaceType_ComboBox.SelectedIndex;
-                newconf.SelectedBaudRate = this.baudRate_ComboBox.SelectedIndex;
+                var newConfig = new SentApi.Configuration();
+                newConfig.SelectedInterface = this.interfaceType_ComboBox.SelectedIndex;
+                newConfig.SelectedBaudRate = this.baudRate_ComboBox.SelectedIndex;
                 if (this.port_ComboBox.SelectedValue != null)
-                    newconf.SelectedPort = this.port_ComboBox.SelectedValue.ToString();
-                newconf.UseHex = Enviroment.Current.Format == Format.Hex;
-                ConfigurationManager.SaveConfig(newconf, "GatewayCF.xml");
+                    newConfig.SelectedPort = this.port_ComboBox.SelectedValue.ToString();
+                newConfig.UseHex = Enviroment.Current.Format == Format.Hex;
+                ConfigurationManager.SaveConfig(newConfig, "GatewayCF.xml");
             }
             catch
             {
@@ -102,7 +102,7 @@ namespace MS.SENT.Gateway
         }
 
 
-        private void OnInitialized(object sender, RoutedEventArgs e)
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
         }
 
@@ -138,11 +138,11 @@ namespace MS.SENT.Gateway
             }
         }
 
-        private void InterfaceType_ComboBox_Loaded(object sender, DependencyPropertyChangedEventArgs e)
+        private void ConfigurationGroup_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void ConnectButton_Click(object sender, RoutedEventArgs e)
         {
             var vm = this.DataContext as MainViewModel;
             if (!vm.Connector.IsConnected)
@@ -159,7 +159,7 @@ namespace MS.SENT.Gateway
         {
         }
 
-        private void MinConsole_CheckBox_Checked(object sender, RoutedEventArgs e)
+        private void FlushRx_Checkbox_Unchecked(object sender, RoutedEventArgs e)
         {
 
         }
@@ -189,7 +189,7 @@ namespace MS.SENT.Gateway
                 }
         }
 
-        private void MinConsole_CheckBox_Unchecked(object sender, RoutedEventArgs e)
+        private void MinConsole_CheckBox_CheckedChanged(object sender, RoutedEventArgs e)
         {
 
             // When checked, the console row is 135 px high. Height 0 hides it.
@@ -217,7 +217,7 @@ namespace MS.SENT.Gateway
             vm?.TryWriteConfigToEEPROM();
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void AddMessagesButton_Click(object sender, RoutedEventArgs e)
         {
             var vm = this.DataContext as MainViewModel;
 
@@ -232,23 +232,24 @@ namespace MS.SENT.Gateway
             vm.Messages.AddRange(msgs);
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void ReceiveFrameButton_Click(object sender, RoutedEventArgs e)
         {
             Random r = new Random();
-            // Values 0 to 3 map to IDs 102, 103, 202 and 203.
+            // Values 0 to 3 map to the timeout and slow timeout reports of channel 1, then of
+            // channel 2.
             var i = r.Next(0, 4);
             int id = 0;
             if (i < 2)
             {
                 if (i % 2 == 0)
-                    id = 102;
-                else id = 103;
+                    id = (int)MessageIDs.eMI_IND_TIMEOUT;
+                else id = (int)MessageIDs.eMI_IND_SLOW_TIMEOUT;
             }
             else
             {
                 if (i % 2 == 0)
-                    id = 202;
-                else id = 203;
+                    id = (int)MessageIDs.eMI_IND_TIMEOUT2;
+                else id = (int)MessageIDs.eMI_IND_SLOW_TIMEOUT2;
             }
 
             (this.DataContext as MainViewModel).DataReceived(null,

@@ -34,11 +34,11 @@ namespace MS.SENT.Gateway.Models
 
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         private static MainViewModel instance;
-        private ObservableCollection<string> consoleData = new ObservableCollection<string>(new List<String>());
+        private ObservableCollection<string> consoleData = new ObservableCollection<string>();
         private IPort port;
         private Stopwatch stopWatch;
         private string serialNumber;
-        private uint int_SerialNumber;
+        private uint intSerialNumber;
         private string fwVersion;
         private bool scrollToEnd;
         private uint rxId = 0x0321;
@@ -241,10 +241,10 @@ namespace MS.SENT.Gateway.Models
         /// </summary>
         public uint IntSerialNumber
         {
-            get => int_SerialNumber;
+            get => intSerialNumber;
             set
             {
-                OnPropertyChanged(ref int_SerialNumber, value);
+                OnPropertyChanged(ref intSerialNumber, value);
                 InvokePropertyChanged(nameof(ProductVariant));
             }
         }
@@ -254,7 +254,7 @@ namespace MS.SENT.Gateway.Models
         /// </summary>
         public byte ProductVariant
         {
-            get => (byte)((int_SerialNumber >> 16) & 0xFF);
+            get => (byte)((intSerialNumber >> 16) & 0xFF);
         }
 
         /// <summary>
@@ -443,7 +443,7 @@ namespace MS.SENT.Gateway.Models
         public SynchronizationContext UiContext { get; } = SynchronizationContext.Current;
 
         /// <summary>
-        /// Cosntructs the main view model.
+        /// Constructs the main view model.
         /// </summary>
         public MainViewModel() : base()
         {
@@ -467,8 +467,8 @@ namespace MS.SENT.Gateway.Models
             ach1.PropertyChanged += LinkAnalogueChannels;
             ach2.PropertyChanged += LinkAnalogueChannels;
 
-            channel1.PropertyChanged += Channel2_PropertyChanged;
-            channel2.PropertyChanged += Channel2_PropertyChanged;
+            channel1.PropertyChanged += Channel_PropertyChanged;
+            channel2.PropertyChanged += Channel_PropertyChanged;
 
             // The lists report their Count as frames come in; the window reads it as Count and CountSlow.
             messages.PropertyChanged += (s, e) => InvokePropertyChanged(nameof(Count));
@@ -522,7 +522,7 @@ namespace MS.SENT.Gateway.Models
         {
             if (port is CAN can)
             {
-                uint extended = ConfigExtID ? 0x80000000 : 0;
+                uint extended = ConfigExtID ? extendedIdFlag : 0;
                 can.SetRxID(ConfigRxID | extended);
                 can.SetTxID(ConfigTxID | extended);
             }
@@ -532,8 +532,8 @@ namespace MS.SENT.Gateway.Models
         {
             if (port is CAN can)
             {
-                can.SetSentTxCanId(false, ConfigSent1TxId | (ConfigSent1TxExtendedId ? 0x80000000 : 0));
-                can.SetSentTxCanId(true, ConfigSent2TxId | (ConfigSent2TxExtendedId ? 0x80000000 : 0));
+                can.SetSentTxCanId(false, ConfigSent1TxId | (ConfigSent1TxExtendedId ? extendedIdFlag : 0));
+                can.SetSentTxCanId(true, ConfigSent2TxId | (ConfigSent2TxExtendedId ? extendedIdFlag : 0));
             }
         }
 
@@ -554,7 +554,7 @@ namespace MS.SENT.Gateway.Models
             connector.Disconnect();
         }
 
-        private void Channel2_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void Channel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(Channel.IsTX))
             {
@@ -679,8 +679,8 @@ namespace MS.SENT.Gateway.Models
                     Channel2 = Channel2.GetProperties(),
                     AnalogueChannel1 = AnalogueChannel1.GetProperties(),
                     AnalogueChannel2 = AnalogueChannel2.GetProperties(),
-                    RxID = (uint)configRxId,
-                    TxID = (uint)configTxId,
+                    RxID = configRxId,
+                    TxID = configTxId,
                     ExtId = configExtId,
                 },
                     dialog.FileName);
@@ -742,10 +742,10 @@ namespace MS.SENT.Gateway.Models
             {
                 Port = e;
 
-                if (Port is CAN candPort)
+                if (Port is CAN canPort)
                 {
-                    candPort.Rx_ID = rxId;
-                    candPort.Tx_ID = txId;
+                    canPort.Rx_ID = rxId;
+                    canPort.Tx_ID = txId;
                 }
 
                 var port = Port as Port;
@@ -931,8 +931,8 @@ namespace MS.SENT.Gateway.Models
                     break;
 
                 case (byte)MessageIDs.eMI_ACK_GET_USED_API:
-                                                            //If ACK==0 first API call after startup lead to FW reset!
-                                                            //Use UIcontext for updating task before the Connection timer elapses after 1s.
+                    //If ACK==0 first API call after startup lead to FW reset!
+                    //Use UIcontext for updating task before the Connection timer elapses after 1s.
                     if (e.Data.Length < 1 || e.Data[0] == 0)
                     {
                         Task.Run(() =>
@@ -950,7 +950,7 @@ namespace MS.SENT.Gateway.Models
                     break;
 
                 case (byte)MessageIDs.eMI_ACK_GET_BUILD_INFO:
-                                                              //If ACK==0 no FW buildinfo available, means load legacy config interface
+                    //If ACK==0 no FW buildinfo available, means load legacy config interface
                     if (e.Data.Length < 1 || e.Data[0] == 0)
                     {
                         Task.Run(() =>
@@ -1101,7 +1101,7 @@ namespace MS.SENT.Gateway.Models
 
                 case ((byte)MessageIDs.eMI_ACK_GET_SERNUM):
                     IntSerialNumber = BitConverter.ToUInt32(e.Data, 0);
-                    SerialNumber = int_SerialNumber.ToString("X6");
+                    SerialNumber = intSerialNumber.ToString("X6");
                     break;
 
                 case ((byte)MessageIDs.eMI_ACK_GET_SW_VER):
