@@ -12,7 +12,7 @@ namespace MS.SENT.Gateway.MVVM
         Timer TimeOut;
         Predicate<Object> canExecuteMethod;
         Action<Object> executeMethod;
-        Action timeoutMethode;
+        Action timeoutMethod;
         public DelegateCommand(Action<Object> executeMethod) : this(executeMethod, null) { }
 
         public DelegateCommand(Action<Object> executeMethod, Predicate<Object> canExecuteMethod)
@@ -29,7 +29,7 @@ namespace MS.SENT.Gateway.MVVM
         public DelegateCommand(Action<Object> executeMethod, Int64 timeout, Action timeoutMethod, String actionID)
             : this(executeMethod,null)
         {
-            this.timeoutMethode = timeoutMethod;
+            this.timeoutMethod = timeoutMethod;
             TimeOut = new Timer(timeout);
             TimeOut.Elapsed += TimeOut_Elapsed;
         }

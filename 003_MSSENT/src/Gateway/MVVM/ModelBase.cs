@@ -44,7 +44,7 @@ namespace MS.SENT.Gateway.MVVM
             // the null check cannot cause a null call.
             PropertyChangedEventHandler propertyChanged = this._PropertyChanged;
             if (propertyChanged != null)
-                propertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+                propertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
@@ -75,12 +75,7 @@ namespace MS.SENT.Gateway.MVVM
         {
             InvokePropertyChanged(propertyName);
             if (this._PropertyChanged != null)
-            {
-                var a = callback;
-                if (a == null)
-                    return;
-                callback();
-            }
+                callback?.Invoke();
         }
 
         protected void SetDirty() => IsChanged = true;

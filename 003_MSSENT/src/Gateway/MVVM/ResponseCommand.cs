@@ -5,7 +5,7 @@ using System.Windows.Input;
 namespace MS.SENT.Gateway.MVVM
 {
     /// <summary>
-    /// Command that starts a one-shot timeout on every execution; unless ConfirmRespones is called
+    /// Command that starts a one-shot timeout on every execution; unless ConfirmResponse is called
     /// first, the no-response callback receives responseID.
     /// </summary>
     public class ResponseCommand : ICommand
@@ -14,7 +14,7 @@ namespace MS.SENT.Gateway.MVVM
         int responseID;
         Predicate<object> canExecuteMethod;
         Action<object> executeMethod;
-        Action<int> timeoutMethode;
+        Action<int> timeoutMethod;
         /// <summary>
         /// Runs on a thread-pool thread, not the UI thread. Executed is cleared only here, after
         /// the callback.
@@ -22,7 +22,7 @@ namespace MS.SENT.Gateway.MVVM
         void TimeOut_Elapsed(object sender, ElapsedEventArgs e)
         {
             TimeOut.Stop();
-            timeoutMethode?.Invoke(responseID);
+            timeoutMethod?.Invoke(responseID);
             Executed = false;
         }
 
@@ -34,7 +34,7 @@ namespace MS.SENT.Gateway.MVVM
         public ResponseCommand(Action<object> executeMethod, Action<int> noResponse, Int64 timeOut, int responseID)
         {
             this.executeMethod = executeMethod;
-            this.timeoutMethode = noResponse;
+            this.timeoutMethod = noResponse;
             this.responseID = responseID;
             TimeOut = new Timer(timeOut);
             TimeOut.Elapsed += TimeOut_Elapsed;
@@ -44,7 +44,7 @@ namespace MS.SENT.Gateway.MVVM
         /// <summary>
         /// Stops the pending timeout; Executed stays true.
         /// </summary>
-        public void ConfirmRespones()
+        public void ConfirmResponse()
         {
             TimeOut.Stop();
         }

@@ -40,9 +40,9 @@ namespace MS.SENT.Gateway.MVVM
         /// </summary>
         private static void OnAutoScrollToEndChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var iis = sender as DataTrace;
+            var trace = sender as DataTrace;
             bool change = (bool)e.NewValue;
-            if (iis!= null)
+            if (trace != null)
             {
                 // Hook / unhook ItemsSource changed handler
                 var propertyDescriptor = DependencyPropertyDescriptor.FromProperty(DataTrace.ItemsSourceProperty, typeof(DataTrace));
@@ -52,40 +52,40 @@ namespace MS.SENT.Gateway.MVVM
                     {
                         // The scroll viewer lives in the control template, so the search applies
                         // templates first to find it before the control has been rendered.
-                        var scrollView = GetDescendantByType(iis, typeof(ScrollViewer)) as ScrollViewer;
+                        var scrollView = GetDescendantByType(trace, typeof(ScrollViewer)) as ScrollViewer;
                         if (scrollView != null)
                         {
                             // An existing entry is kept on re-enable so its stored delegate still
                             // matches earlier subscriptions.
-                            if (!scrollViewer.ContainsKey(iis))
+                            if (!scrollViewer.ContainsKey(trace))
                             {
                                 var context = new TraceScrollContext();
-                                context.Trace = iis;
+                                context.Trace = trace;
                                 var handler = new ScrollViewerHandler();
                                 handler.SetViewer(scrollView);
                                 handler.SetCollectionChangedHandler(context.OnCollectionChanged);
-                                scrollViewer.Add(iis, handler);
+                                scrollViewer.Add(trace, handler);
                             }
                         }
                         // Fires when ItemsSource is replaced, so the new collection also gets
                         // hooked.
-                        propertyDescriptor.AddValueChanged(iis, Control_Changed);
-                        INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
+                        propertyDescriptor.AddValueChanged(trace, Control_Changed);
+                        INotifyCollectionChanged incc = trace.ItemsSource as INotifyCollectionChanged;
                         // Without a scroll viewer no entry was made, and nothing is hooked.
-                        if (incc != null && scrollViewer.ContainsKey(iis))
+                        if (incc != null && scrollViewer.ContainsKey(trace))
                         {
-                            incc.CollectionChanged += scrollViewer[iis].GetCollectionChangedHandler();
+                            incc.CollectionChanged += scrollViewer[trace].GetCollectionChangedHandler();
                         }
                     }
                     else
                     {
-                        propertyDescriptor.RemoveValueChanged(iis, Control_Changed);
-                        INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
-                        if (incc != null && scrollViewer.ContainsKey(iis))
+                        propertyDescriptor.RemoveValueChanged(trace, Control_Changed);
+                        INotifyCollectionChanged incc = trace.ItemsSource as INotifyCollectionChanged;
+                        if (incc != null && scrollViewer.ContainsKey(trace))
                         {
-                            incc.CollectionChanged -= scrollViewer[iis].GetCollectionChangedHandler();
+                            incc.CollectionChanged -= scrollViewer[trace].GetCollectionChangedHandler();
                             // Moves to the last row once more when auto-scrolling is switched off.
-                            iis.tableView.MoveLastRow();
+                            trace.tableView.MoveLastRow();
                         }
                     }
 
@@ -98,17 +98,17 @@ namespace MS.SENT.Gateway.MVVM
         /// </summary>
         static void Control_Changed(object sender, EventArgs e)
         {
-            var rtb = sender as DataTrace;
-            if (rtb != null)
+            var trace = sender as DataTrace;
+            if (trace != null)
             {
-                if(scrollViewer.ContainsKey(rtb))
+                if(scrollViewer.ContainsKey(trace))
                 {
-                    var incc = rtb.ItemsSource as INotifyCollectionChanged;
+                    var incc = trace.ItemsSource as INotifyCollectionChanged;
                     if (incc != null)
                     {
-                        incc.CollectionChanged += scrollViewer[rtb].GetCollectionChangedHandler();
+                        incc.CollectionChanged += scrollViewer[trace].GetCollectionChangedHandler();
                     }
-                    rtb.tableView.MoveLastRow();
+                    trace.tableView.MoveLastRow();
                 }
             }
         }

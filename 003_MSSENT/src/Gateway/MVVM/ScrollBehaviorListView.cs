@@ -39,9 +39,9 @@ namespace MS.SENT.Gateway.MVVM
         /// </summary>
         private static void OnAutoScrollToEndChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var iis = sender as ListView;
+            var listView = sender as ListView;
             bool change = (bool)e.NewValue;
-            if (iis!= null)
+            if (listView != null)
             {
                 // Hook / unhook ItemsSource changed handler
                 var propertyDescriptor = DependencyPropertyDescriptor.FromProperty(ListView.ItemsSourceProperty, typeof(ListView));
@@ -52,40 +52,40 @@ namespace MS.SENT.Gateway.MVVM
                         var state = new ListScrollState();
                         // The scroll viewer comes from the ListView template; the search applies
                         // templates so it can be found before first render.
-                        state.Viewer = GetDescendantByType(iis, typeof(ScrollViewer)) as ScrollViewer;
+                        state.Viewer = GetDescendantByType(listView, typeof(ScrollViewer)) as ScrollViewer;
                         if (state.Viewer != null)
                         {
                             // An existing entry is kept on re-enable; the new state object is then
                             // discarded.
-                            if(!scrollViewer.ContainsKey(iis))
+                            if(!scrollViewer.ContainsKey(listView))
                             {
                                 var handler = new ScrollViewerHandler();
                                 handler.SetViewer(state.Viewer);
                                 handler.SetCollectionChangedHandler(state.OnCollectionChanged);
-                                scrollViewer.Add(iis, handler);
+                                scrollViewer.Add(listView, handler);
                             }
                         }
                         // Fires when ItemsSource is replaced, so the new collection also gets
                         // hooked.
-                        propertyDescriptor.AddValueChanged(iis, Control_Changed);
-                        INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
+                        propertyDescriptor.AddValueChanged(listView, Control_Changed);
+                        INotifyCollectionChanged incc = listView.ItemsSource as INotifyCollectionChanged;
                         // Without a scroll viewer no entry was made, and nothing is hooked.
-                        if (incc != null && scrollViewer.ContainsKey(iis))
+                        if (incc != null && scrollViewer.ContainsKey(listView))
                         {
-                            incc.CollectionChanged += scrollViewer[iis].GetCollectionChangedHandler();
+                            incc.CollectionChanged += scrollViewer[listView].GetCollectionChangedHandler();
                         } 
                     }
                     else
                     {
-                        propertyDescriptor.RemoveValueChanged(iis, Control_Changed);
-                        INotifyCollectionChanged incc = iis.ItemsSource as INotifyCollectionChanged;
-                        if (incc != null && scrollViewer.ContainsKey(iis))
+                        propertyDescriptor.RemoveValueChanged(listView, Control_Changed);
+                        INotifyCollectionChanged incc = listView.ItemsSource as INotifyCollectionChanged;
+                        if (incc != null && scrollViewer.ContainsKey(listView))
                         {
-                            incc.CollectionChanged -= scrollViewer[iis].GetCollectionChangedHandler();
+                            incc.CollectionChanged -= scrollViewer[listView].GetCollectionChangedHandler();
                             // On disable the view moves up two scroll units from where it is
                             // (items under logical scrolling, pixels otherwise), leaving the
                             // bottom.
-                            scrollViewer[iis].GetViewer().ScrollToVerticalOffset(scrollViewer[iis].GetViewer().VerticalOffset - 2);
+                            scrollViewer[listView].GetViewer().ScrollToVerticalOffset(scrollViewer[listView].GetViewer().VerticalOffset - 2);
                         }
                     }
                     
@@ -98,17 +98,17 @@ namespace MS.SENT.Gateway.MVVM
         /// </summary>
         static void Control_Changed(object sender, EventArgs e)
         {
-            var rtb = sender as ListView;
-            if (rtb != null)
+            var listView = sender as ListView;
+            if (listView != null)
             {
-                if (scrollViewer.ContainsKey(rtb))
+                if (scrollViewer.ContainsKey(listView))
                 {
-                    var incc = rtb.ItemsSource as INotifyCollectionChanged;
+                    var incc = listView.ItemsSource as INotifyCollectionChanged;
                     if (incc != null)
                     {
-                        incc.CollectionChanged += scrollViewer[rtb].GetCollectionChangedHandler();
+                        incc.CollectionChanged += scrollViewer[listView].GetCollectionChangedHandler();
                     }
-                    scrollViewer[rtb].GetViewer().ScrollToBottom();
+                    scrollViewer[listView].GetViewer().ScrollToBottom();
                 }
             }
         }

@@ -21,7 +21,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
                 // A null item counts as false. A non-bool item throws on the cast.
                 result = result && (item != null ? (bool)item : false);
             }
-            return result; ;
+            return result;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

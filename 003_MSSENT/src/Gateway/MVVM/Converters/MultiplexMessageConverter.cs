@@ -9,7 +9,7 @@ namespace MS.SENT.Gateway.MVVM.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Enables the controls for every slow-channel mode except FixedZero. The cast requires
+            // Enables the controls for every slow-channel mode except FastOnly. The cast requires
             // a boxed SlowChannelMode.
             if ((SlowChannelMode)value == SlowChannelMode.FastOnly)
                 return false;

@@ -6,12 +6,12 @@ namespace MS.SENT.Gateway.MVVM.Converters
 {
     public class EnumComparerConvertor : IValueConverter
     {
-        public int EnmuValue { get; set; }
+        public int EnumValue { get; set; }
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Value must box an int. A boxed enum cannot be unboxed to int, so enum sources need
             // converting first.
-            return (int)value == EnmuValue;
+            return (int)value == EnumValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -56,7 +56,7 @@ namespace MS.SENT.Gateway.MVVM.Validation
                         {
                             if (ushort.TryParse(value.ToString(), out v))
                             {
-                                return OK_Fuck(v);
+                                return CheckRange(v);
                             }
                             else
                             {
@@ -69,7 +69,7 @@ namespace MS.SENT.Gateway.MVVM.Validation
                             // rejected while "1F" gives 31.
                             if (ushort.TryParse(value.ToString(), NumberStyles.HexNumber, cultureInfo, out v))
                             {
-                                return OK_Fuck(v);
+                                return CheckRange(v);
                             }
                             else
                             {
@@ -86,7 +86,7 @@ namespace MS.SENT.Gateway.MVVM.Validation
         /// Checks Min first, so a value below Min reports the lower bound even when Max is smaller
         /// than Min.
         /// </summary>
-        private ValidationResult OK_Fuck(ushort v)
+        private ValidationResult CheckRange(ushort v)
         {
             if (v >= Min)
             {
