@@ -197,16 +197,16 @@ namespace MS.SENT.Gateway.Views
             }
         }
 
-        private static void OnCountProperty(DependencyObject e, DependencyPropertyChangedEventArgs i)
+        private static void OnCountProperty(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var x = e as TransmitFrame;
-            x.SetFrameLength(i.NewValue as byte?);
+            var frame = d as TransmitFrame;
+            frame.SetFrameLength(e.NewValue as byte?);
         }
 
-        private static void OnHeaderProperty(DependencyObject e, DependencyPropertyChangedEventArgs i)
+        private static void OnHeaderProperty(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var x = e as TransmitFrame;
-            x.groupBox.Header = i.NewValue;
+            var frame = d as TransmitFrame;
+            frame.groupBox.Header = e.NewValue;
         }
 
         private void SetFrameLength(byte? value)
@@ -224,24 +224,24 @@ namespace MS.SENT.Gateway.Views
             }
         }
 
-        private byte[] GetNibbleBytes(string retransmit, string reserved, string[] nibbles)
+        private byte[] GetNibbleBytes(string status, string reserved, string[] nibbles)
         {
             // Without a nibble count nothing is packed, and null is passed to the command.
             if (!NibbleCount.HasValue) return null;
 
             // Slot 0 holds the status, slot 1 the reserved value, and the data nibbles follow from
             // slot 2.
-            byte[] stringNibbles = new byte[NibbleCount.Value + 2];
+            byte[] nibbleValues = new byte[NibbleCount.Value + 2];
 
-            stringNibbles[0] = ParseInputString(retransmit);
-            stringNibbles[1] = ParseInputString(reserved);
+            nibbleValues[0] = ParseInputString(status);
+            nibbleValues[1] = ParseInputString(reserved);
 
 
             for (int i = 0; i < NibbleCount; i++)
             {
                 string item = nibbles[i];
 
-                stringNibbles[i + 2] = ParseInputString(item);
+                nibbleValues[i + 2] = ParseInputString(item);
             }
 
             // Bytes needed for NibbleCount + 2 nibbles, two per byte. For 6 nibbles this is
@@ -254,12 +254,12 @@ namespace MS.SENT.Gateway.Views
                 // Each byte carries the even nibble in its low four bits and the next odd nibble
                 // in its high four bits: status and reserved share byte 0, then nibbles 0 and 1
                 // share byte 1.
-                nibbleBytes[i] = stringNibbles[i * 2];
+                nibbleBytes[i] = nibbleValues[i * 2];
 
                 // With an odd total count the last byte has no partner, so its high half stays
                 // zero.
-                if (i * 2 + 1 < stringNibbles.Length)
-                    nibbleBytes[i] += (byte)(stringNibbles[i * 2 + 1] << 4);
+                if (i * 2 + 1 < nibbleValues.Length)
+                    nibbleBytes[i] += (byte)(nibbleValues[i * 2 + 1] << 4);
 
             }
 
@@ -296,7 +296,7 @@ namespace MS.SENT.Gateway.Views
 
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void AddButton_Click(object sender, RoutedEventArgs e)
         {
             Frames.Add(new FrameTemplate { Status = "9" });
         }
@@ -306,18 +306,18 @@ namespace MS.SENT.Gateway.Views
 
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void RemoveButton_Click(object sender, RoutedEventArgs e)
         {
             var item = FrameGrid.SelectedItem as FrameTemplate;
             Frames.Remove(item);
         }
 
-        private void Button_Click_4(object sender, RoutedEventArgs e)
+        private void LoadButton_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog saveFileDialog = new Microsoft.Win32.OpenFileDialog { Filter = "TransmitFrames|*.xml", CheckPathExists = true };
-            if (saveFileDialog.ShowDialog() == false) return;
+            Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog { Filter = "TransmitFrames|*.xml", CheckPathExists = true };
+            if (openFileDialog.ShowDialog() == false) return;
 
-            var config = ConfigurationManager.LoadConfig<TransmitterConfig>(saveFileDialog.FileName);
+            var config = ConfigurationManager.LoadConfig<TransmitterConfig>(openFileDialog.FileName);
             // A new collection replaces the old one, so the grid source is cleared and set again
             // to rebind it.
             Frames = new ObservableCollection<FrameTemplate>(config.GetTransformedFrameList());
@@ -325,7 +325,7 @@ namespace MS.SENT.Gateway.Views
             FrameGrid.ItemsSource = Frames;
         }
 
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void SaveButton_Click(object sender, RoutedEventArgs e)
         {
             Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog { Filter = "TransmitFrames|*.xml", CheckPathExists = true };
             if (saveFileDialog.ShowDialog() == false) return;

@@ -13,13 +13,13 @@ namespace MS.SENT.Gateway.Views
         /// These commands are supplied by the host. Each call checks for null, so an unbound
         /// command does nothing.
         /// </summary>
-        public System.Windows.Input.ICommand RemoveCmd { get => (System.Windows.Input.ICommand)GetValue(RemoveCmdProperty); set => SetValue(RemoveCmdProperty, value); }
+        public ICommand RemoveCmd { get => (ICommand)GetValue(RemoveCmdProperty); set => SetValue(RemoveCmdProperty, value); }
         public static readonly DependencyProperty RemoveCmdProperty = DependencyProperty.Register(nameof(RemoveCmd), typeof(ICommand), typeof(TransmitGrid));
 
-        public System.Windows.Input.ICommand CopyCmd { get => (System.Windows.Input.ICommand)GetValue(CopyCmdProperty); set => SetValue(CopyCmdProperty, value); }
+        public ICommand CopyCmd { get => (ICommand)GetValue(CopyCmdProperty); set => SetValue(CopyCmdProperty, value); }
         public static readonly DependencyProperty CopyCmdProperty = DependencyProperty.Register(nameof(CopyCmd), typeof(ICommand), typeof(TransmitGrid));
 
-        public System.Windows.Input.ICommand AddCmd { get => (System.Windows.Input.ICommand)GetValue(AddCmdProperty); set => SetValue(AddCmdProperty, value); }
+        public ICommand AddCmd { get => (ICommand)GetValue(AddCmdProperty); set => SetValue(AddCmdProperty, value); }
         public static readonly DependencyProperty AddCmdProperty = DependencyProperty.Register(nameof(AddCmd), typeof(ICommand), typeof(TransmitGrid));
 
         public TransmitGrid()

@@ -103,7 +103,7 @@ namespace MS.SENT.Gateway.Views
       control.SetFormat((SentApi.Format)e.NewValue);
     }
     /// <summary>
-    /// Only Short and Normal are handled. Any other mode leaves the controls and limits unchanged.
+    /// Only ShortSerial and EnhancedSerial are handled. Any other mode leaves the controls and limits unchanged.
     /// </summary>
     private static void ChannelModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
