@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.IO;
 using SentApi;
-using System.Security.Cryptography.X509Certificates;
 
 namespace MS.SENT.Gateway
 {
@@ -44,7 +43,7 @@ namespace MS.SENT.Gateway
 			byte[] keyArray;
 
 			//Transform string into byte array
-			byte[] toEcryptArray = UTF8Encoding.UTF8.GetBytes(toEncrypt);
+			byte[] toEncryptArray = UTF8Encoding.UTF8.GetBytes(toEncrypt);
 
 			if (useHashing)
 			{
@@ -73,7 +72,7 @@ namespace MS.SENT.Gateway
 			var cTransform = tdes.CreateEncryptor();
 
 			//transform the specified region of bytes array to resultArray
-			byte[] resultArray = cTransform.TransformFinalBlock(toEcryptArray, 0, toEcryptArray.Length);
+			byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 			tdes.Clear();
 			// Convert the encrypted data into a string
 			return Convert.ToBase64String(resultArray, 0, resultArray.Length);
@@ -82,7 +81,7 @@ namespace MS.SENT.Gateway
 		public static string Decrypt(string key, string cipherString, bool useHashing)
 		{
 			//get the byte code of the string
-			byte[] toEncryptArray = Convert.FromBase64String(cipherString);
+			byte[] toDecryptArray = Convert.FromBase64String(cipherString);
 
 			byte[] keyArray;
 
@@ -113,7 +112,7 @@ namespace MS.SENT.Gateway
 			};
 
 			var cTransform = tdes.CreateDecryptor();
-			byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+			byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 			tdes.Clear();
 			//Return the decrypted data as a string
 			return UTF8Encoding.UTF8.GetString(resultArray);

@@ -22,7 +22,7 @@ namespace MS.SENT.Models
 			set { _blockUpdateEvents = value; }
 		}
 
-		private List<T> _tempStorage = new List<T>();
+		private List<T> _pendingItems = new List<T>();
 
 		public OptionallyObservableCollection()
 			: base(10000)
@@ -43,31 +43,31 @@ namespace MS.SENT.Models
 		{
 			// Each new item is reported on its own with its index, as WPF's collection views
 			// require; items are added on the receiving thread, so the lists are used under a lock.
-			lock (_tempStorage)
+			lock (_pendingItems)
 			{
-				int index = Count - _tempStorage.Count;
-				foreach (var item in _tempStorage)
+				int index = Count - _pendingItems.Count;
+				foreach (var item in _pendingItems)
 					CollectionChanged.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index++));
-				_tempStorage.Clear();
+				_pendingItems.Clear();
 			}
 			OnPropertyChanged(nameof(Count));
 		}
 
 		public new void AddRange(IEnumerable<T> items)
 		{
-			lock (_tempStorage)
+			lock (_pendingItems)
 			{
 				base.AddRange(items);
-				_tempStorage.AddRange(items);
+				_pendingItems.AddRange(items);
 			}
 		}
 
 		public new void Add(T item)
 		{
-			lock (_tempStorage)
+			lock (_pendingItems)
 			{
 				base.Add(item);
-				_tempStorage.Add(item);
+				_pendingItems.Add(item);
 			}
 		}
 
@@ -78,10 +78,10 @@ namespace MS.SENT.Models
 
 		private void ClearList()
 		{
-			lock (_tempStorage)
+			lock (_pendingItems)
 			{
 				base.Clear();
-				_tempStorage.Clear();
+				_pendingItems.Clear();
 			}
 			CollectionChanged.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 			OnPropertyChanged(nameof(Count));

@@ -85,14 +85,14 @@ namespace MS.SENT.Gateway.Models
         }       
 
         /// <summary>
-        /// Enhanced config under ShortPWM limits the ID to 4 bits; every other case limits the data
+        /// Enhanced config under EnhancedSerial limits the ID to 4 bits; every other case limits the data
         /// to 12 bits.
         /// </summary>
         public bool IsValid(Channel channel)
         {
             if (EnhancedConfig && channel.SlowChannelMode == SlowChannelMode.EnhancedSerial)
             {
-                if (MessageID > 15 || Data > 65535)
+                if (MessageID > 15 || Data > UInt16.MaxValue)
                     return false;
             }
             else

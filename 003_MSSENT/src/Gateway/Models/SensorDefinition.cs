@@ -49,12 +49,12 @@ namespace MS.SENT.Gateway.Models
             }
             else
             {
-                var tmpData = (Encoding != Encoding.Motorola) ? message.Data : message.Data.Reverse();
+                var nibbles = (Encoding != Encoding.Motorola) ? message.Data : message.Data.Reverse();
                 // Fast data holds one nibble per byte. Pairs are packed first nibble low, for example
                 // nibbles 3,A become byte 0xA3. An odd count pads the last high nibble with 0.
-                var dataLow = tmpData.Where((x, i) => i % 2 != 0);
-                if (tmpData.Count() % 2 != 0) dataLow = dataLow.Append((byte)0);
-                var dataHigh = tmpData.Where((x, i) => i % 2 == 0);
+                var dataLow = nibbles.Where((x, i) => i % 2 != 0);
+                if (nibbles.Count() % 2 != 0) dataLow = dataLow.Append((byte)0);
+                var dataHigh = nibbles.Where((x, i) => i % 2 == 0);
                 data = dataLow.Zip(dataHigh, (x, y) => (byte)(x << 4 | y)).ToArray();
             }
 
