@@ -35,9 +35,9 @@ namespace MS.SENT.Gateway.Models
 
         public bool IsConnected => _kvaserCanInterface.IsConnected;
 
-        public CAN(KvaserCanInterface kvaseCanI)
+        public CAN(KvaserCanInterface kvaserInterface)
         {
-            _kvaserCanInterface = kvaseCanI;
+            _kvaserCanInterface = kvaserInterface;
             _kvaserCanInterface.FrameReceived += Kvaser_DataReceived;
         }
 

@@ -143,7 +143,7 @@ namespace MS.SENT.Gateway.Models
 		/// Inverse of the static parser; throws if no ID is set, and assumes the data array holds
 		/// at least two bytes.
 		/// </summary>
-		public byte[] ParseSlowFrame()
+		public byte[] GetSlowFrameBytes()
 		{
 			var data = new byte[]
 			{

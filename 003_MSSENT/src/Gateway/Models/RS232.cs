@@ -26,7 +26,7 @@ namespace MS.SENT.Gateway.Models
 			public const byte STX = 0x02;
 			public const byte ETX = 0x03;
 
-			public byte Lenght
+			public byte Length
 			{
 				get { return (byte) (Data.Length + 1); }
 			}
@@ -50,7 +50,7 @@ namespace MS.SENT.Gateway.Models
 				get
 				{
 					// Sum wraps to one byte. For ID 90, length 1 and no data the checksum is 91.
-					return (byte) (ID + Lenght + Data.Sum(b => b));
+					return (byte) (ID + Length + Data.Sum(b => b));
 				}
 			}
 
@@ -88,7 +88,7 @@ namespace MS.SENT.Gateway.Models
 				// Five framing bytes (STX, length, ID, checksum, ETX) surround the payload.
 				var b = new byte[Data.Length + 5];
 				b[i++] = STX;
-				b[i++] = Lenght;
+				b[i++] = Length;
 				b[i++] = ID;
 				foreach (var d in Data)
 				{
@@ -102,7 +102,7 @@ namespace MS.SENT.Gateway.Models
 
 			public override string ToString()
 			{
-				return $"[{Lenght}], [{ID}], [{string.Join(", ", Data)}] chksm: {CheckSum}";
+				return $"[{Length}], [{ID}], [{string.Join(", ", Data)}] chksm: {CheckSum}";
 			}
 		}
 
