@@ -47,7 +47,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         private EventWaitHandle listenerReady;
         private EventWaitHandle readingFinished;
 
-        private int ReadErrorCounter;
+        private int readErrorCounter;
         private bool forceTermination;
         private bool _isConnected;
 
@@ -72,7 +72,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         private int _channelId;
 
         /// <summary>
-        /// The Kvaser channel number used. Is set automatically by the CanInterfaceFactory.
+        /// The Kvaser channel number used. Is set automatically by the KvaserInterfaceFactory.
         /// </summary>
         public int ChannelID
         {
@@ -180,7 +180,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         /// Static Method acting as a constructor proxy.
         /// </summary>
         /// <param name="id">The value given to id has to be included between 0 and NumberOfChannels.</param>
-        /// <returns>It returns an instance of CanInterface.</returns>
+        /// <returns>It returns an instance of KvaserCanInterface.</returns>
         public static KvaserCanInterface Create(string name, int id, long serialNumber)
         {
             // Valid ids run from 0 to NumberOfChannels minus 1; for example, with 2 channels, ids
@@ -227,8 +227,8 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         }
 
         /// <summary>
-        /// Translate the CanInterface enumeration into Kvaser enumeration (negative value).
-        /// Also returns "bitrate" if the value isn't present in CanInterfaceBaudRate.
+        /// Translate a bit rate in bit/s into Kvaser enumeration (negative value).
+        /// Also returns "bitrate" if the value has no Kvaser constant.
         /// This is OK since Kvaser documentation says: Available baudrates in bits/second (those commented with a 'k' or 'M' means "times 1000" or  "times 1000000" respectively) are between 1k-1M both values inclusive as well as the listed baudrates in the Constants .
         /// </summary>
         /// <param name="bitrate">The value of "bitrate" to be translated into Kvaser enumeration.</param>
@@ -250,8 +250,8 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
         }
 
         /// <summary>
-        /// Translate the CanInterface enumeration into Kvaser enumeration (negative value).
-        /// Also returns "bitrate" if the value isn't present in CanInterfaceBaudRate.
+        /// Translate a bit rate in bit/s into Kvaser enumeration (negative value).
+        /// Also returns "bitrate" if the value has no Kvaser constant.
         /// This is OK since Kvaser documentation says: Available baudrates in bits/second (those commented with a 'k' or 'M' means "times 1000" or  "times 1000000" respectively) are between 1k-1M both values inclusive as well as the listed baudrates in the Constants .
         /// </summary>
         /// <param name="bitrate">The value of "bitrate" to be translated into Kvaser enumeration.</param>
@@ -382,7 +382,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
                     throw new KvaserException("Can't connect device.", (Exception)null);
                 }
                 // The counter is reset before the wait, so it starts at zero for each connection.
-                ReadErrorCounter = 0;
+                readErrorCounter = 0;
                 // Waits until the receive thread has opened its handle and gone bus on, so no
                 // frame is read before Connect returns NOERROR; a failed setup clears IsConnected.
                 deviceReady.WaitOne();
@@ -694,7 +694,7 @@ namespace TorvoTo.InterfaceDrivers.Kvaser
             receiveThread.Start();
         }
 
-        //Convert CanInterfaceChannel to string.
+        //Convert KvaserCanInterface to string.
         public override string ToString()
         {
             return string.Format("{0} (channelId: {1}, serialNumber: {2})", Name, ChannelID, SerialNumber);
