@@ -179,14 +179,14 @@ namespace SentApi
         /// </summary>
         public void SetRxID(uint id)
         {
-            byte[] id_bytes = BitConverter.GetBytes(id);
-            Send(MessageID.WriteTxID, id_bytes);
+            byte[] idBytes = BitConverter.GetBytes(id);
+            Send(MessageID.WriteTxID, idBytes);
         }
 
         public void SetTxID(uint id)
         {
-            byte[] id_bytes = BitConverter.GetBytes(id);
-            Send(MessageID.WriteRxID, id_bytes);
+            byte[] idBytes = BitConverter.GetBytes(id);
+            Send(MessageID.WriteRxID, idBytes);
 
         }
 
@@ -199,8 +199,8 @@ namespace SentApi
             if (channel)
                 cmd = MessageID.WriteSent2TxCanId;
 
-            byte[] id_bytes = BitConverter.GetBytes(id);
-            Send(cmd, id_bytes);
+            byte[] idBytes = BitConverter.GetBytes(id);
+            Send(cmd, idBytes);
 
         }
 

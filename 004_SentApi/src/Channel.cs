@@ -46,7 +46,7 @@ namespace SentApi
 
         private bool autoStart;
         private bool pulsePause;
-        private bool spcenabled;
+        private bool spcEnabled;
 
         private byte nibbleCount;
         private decimal unitTime;
@@ -125,8 +125,8 @@ namespace SentApi
         }
         public bool SPCEnabled
         {
-            get { return spcenabled; }
-            set { OnTrackedPropertyChanged(ref spcenabled, value); }
+            get { return spcEnabled; }
+            set { OnTrackedPropertyChanged(ref spcEnabled, value); }
         }
         public decimal UnitTime
         {
@@ -334,7 +334,7 @@ namespace SentApi
             flags1 = (byte)(flags1 | ((byte)slowChannelMode << 3));
             // Bit 6 carries SlowChannelTxCrcFault, matching the 0b1000000 test in ParseByte1.
             flags1 = (byte)(flags1 | ((SlowChannelTxCrcFault ? 1 : 0) << 6));
-            if (spcenabled)
+            if (spcEnabled)
             {
                 flags1 |= (1 << 7); // Set bit 7
             }

@@ -37,9 +37,9 @@ namespace SentApi
 
             var list = new ObservableCollection<KeyValuePair<string, Enum>>();
 
-            var field_array = type.GetFields();
+            var fields = type.GetFields();
 
-            foreach (var item in field_array)
+            foreach (var item in fields)
             {
                 var atr = Attribute.GetCustomAttribute(item, typeof(DisplayAttribute)) as DisplayAttribute;
 
